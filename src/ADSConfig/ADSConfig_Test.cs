@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using System.Net;
 using System.Net.Sockets;
 using Helper;
+using nsADSConfig;
 
 
 namespace ADSConfig
@@ -782,7 +783,7 @@ namespace ADSConfig
 					adsReadRequest = new cAdsReadRequest(ADSIGRP_SYM_UPLOAD, 0, adsUploadInfo2.nSymSize);
 
 					// Result buffer
-					byte[] bSymbolBuffer = AllocateResponseBuffer(adsUploadInfo2.nSymSize);
+					byte[] bSymbolBuffer = AllocateResponseBuffer((uint)adsUploadInfo2.nSymSize);
 
 					if ((bSymbolBuffer != null) && SendPacketAndGetResponse(CMD_ADS_READ, STATEFLAGS_ADSCOMMAND, adsReadRequest.GetBytes(), ref bSymbolBuffer, ref iAdsErrorCode, iTimeout))
 					{
@@ -792,7 +793,7 @@ namespace ADSConfig
 						adsReadRequest = new cAdsReadRequest(ADSIGRP_SYM_DT_UPLOAD, 0, adsUploadInfo2.nDatatypeSize);
 
 						// Result buffer
-						byte[] bResultBuffer2 = AllocateResponseBuffer(adsUploadInfo2.nDatatypeSize);
+						byte[] bResultBuffer2 = AllocateResponseBuffer((uint)adsUploadInfo2.nDatatypeSize);
 
 						// Upload data types
 						if ((bResultBuffer2 != null) && SendPacketAndGetResponse(CMD_ADS_READ, STATEFLAGS_ADSCOMMAND, adsReadRequest.GetBytes(), ref bResultBuffer2, ref iAdsErrorCode, iTimeout))

@@ -34,7 +34,7 @@ namespace nsADSConfig
             {
                 // Get local IP address and prepare list of endpoints
 
-                List<IPAddress> myIPaddresses = nsADSConfig.Helper.IPStuff.GetMyIPAddresses();
+                List<IPAddress> myIPaddresses = Helper.IPStuff.GetMyIPAddresses();
 
                 ((ToolStripMenuItem)toolStripMenuItem_Adapter.DropDownItems[0]).Checked = true;
                 // Entry 0 is "(default)" and stays checked unless the saved adapter matches one of
