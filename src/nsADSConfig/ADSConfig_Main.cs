@@ -298,6 +298,7 @@ namespace nsADSConfig
             EndPoint senderEndPoint = SenderEndPoint_;
             // bind always available
             receiveSocket.Bind(receiverEndPoint);
+            receiveSocket.EnableBroadcast = true;
 
             // compenents in search request AMS id
             int inttemp;

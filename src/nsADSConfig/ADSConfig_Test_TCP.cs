@@ -584,12 +584,12 @@ namespace nsADSConfig
                 if ((TCPHeader_Rx != null) && (ADSHeader_Rx != null))
                 {
                     // An empty reply counts as an error only when the caller expected payload
-                    // bytes. A caller passing a zero-length buffer takes an empty reply as
-                    // success.
+                    // bytes and the AMS header carried no error code of its own. A caller passing
+                    // a zero-length buffer takes an empty reply as success.
                     if (ADSHeader_Rx.Length == 0)
                     {
                         // Device sent empty response, we assume this is due to us sending an illegal message
-                        if (bRxData.GetLength(0) > 0)
+                        if (bRxData.GetLength(0) > 0 && iADSErrorCode == 0)
                             iADSErrorCode = 1792; // This response is due to exception in the Device - PROBABLY ILLEGAL ADS MESSAGE!
                     }
                     else

@@ -4,7 +4,7 @@ using Helper;
 using nsADSConfig;
 using Xunit;
 
-namespace ADSConfig.Tests
+namespace nsADSConfig.Tests
 {
     public class MainWindowTests
     {

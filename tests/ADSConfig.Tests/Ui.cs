@@ -8,7 +8,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace ADSConfig.Tests
+namespace nsADSConfig.Tests
 {
     /// <summary>
     /// Reaches a form's controls and answers the dialogs it opens, as a user would.

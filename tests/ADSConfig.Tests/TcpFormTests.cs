@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Helper;
+using Xunit;
+
+namespace nsADSConfig.Tests
+{
+    /// <summary>
+    /// The TCP test form, created and filled as the main window's button_Test_Click does, against
+    /// the device stand-in.
+    /// </summary>
+    public class TcpFormTests
+    {
+        static ADSConfig_Test_TCP OpenTcpForm()
+        {
+            File.Delete(Ui.IniPath);
+            ADSConfig_Test_TCP form = new ADSConfig_Test_TCP();
+            form.CreateControl();
+            form.sLocalAMSAddress = "1.2.3.4.1.1";
+            form.sRemoteIPAddress = Device.Ip;
+            form.sRemoteAMSAddress = Device.NetId;
+            form.Show();
+            Ui.Pump();
+            return form;
+        }
+
+        static List<string> Log(Form form)
+        {
+            return Ui.Get<ListView>(form, "listView_Result").Items.Cast<ListViewItem>().Select(row => row.SubItems[1].Text).ToList();
+        }
+
+        static ToolStripMenuItem Item(ToolStripMenuItem menu, string text)
+        {
+            return menu.DropDownItems.OfType<ToolStripMenuItem>().Single(item => item.Text == text);
+        }
+
+        [Fact]
+        public void ReadStatusAndVersionShowsTheDeviceOrTheErrorOfAnotherPort()
+        {
+            ADSConfig_Test_TCP form = OpenTcpForm();
+
+            Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_TestOnce").PerformClick();
+            Assert.Contains("Device did respond ok, PLC version " + Device.Version + ", PLC name '" + Device.Host + "', ADS Status: " + Device.State + " (router setup seems to be ok)", Log(form));
+
+            Item(Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_RemoteAMSPort"), "802").PerformClick();
+            Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_TestOnce").PerformClick();
+            Assert.Contains("We got an AMS/ADS error code in the response: 0x0006", Log(form));
+            form.Close();
+            Assert.Equal(802, IniFile.GetIniFileInt("General", "RemoteAMSPort", 0));
+        }
+
+        [Fact]
+        public void ContinuousTestRunsRoundsUntilTheSecondClick()
+        {
+            ADSConfig_Test_TCP form = OpenTcpForm();
+            ToolStripMenuItem continuous = Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_TestContinous");
+
+            continuous.PerformClick();
+            Ui.Pump(2500);
+            Assert.Contains("Running continous test #2", Log(form));
+            Assert.Equal(2, Log(form).Count(line => line.StartsWith("Device did respond ok")));
+
+            continuous.PerformClick();
+            Assert.False(continuous.Checked);
+            int lines = Log(form).Count;
+            Ui.Pump(1500);
+            Assert.Equal(lines, Log(form).Count);
+            form.Close();
+        }
+
+        [Fact]
+        public void TheChosenLocalEndpointIsUsedForTheConnection()
+        {
+            ADSConfig_Test_TCP form = OpenTcpForm();
+            ToolStripMenuItem adapters = Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_Adapter");
+            List<string> addresses = IPStuff.GetMyIPAddresses().Select(ip => ip.ToString()).ToList();
+
+            Assert.Equal(new[] { "(default)" }.Concat(addresses), adapters.DropDownItems.Cast<ToolStripItem>().Select(item => item.Text));
+
+            Item(adapters, addresses.Last()).PerformClick();
+            Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_TestOnce").PerformClick();
+            Assert.StartsWith("AMS from " + addresses.Last() + ":", Device.Log().Last());
+            form.Close();
+        }
+
+        [Fact]
+        public void ReadAllSymbolsSavesTheSymbolFile()
+        {
+            ADSConfig_Test_TCP form = OpenTcpForm();
+            string file = Path.Combine(Path.GetTempPath(), "tcp-" + System.Guid.NewGuid() + ".adr");
+
+            List<string> messages = Ui.Answering(() => Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_ReadSymbols").PerformClick(),
+                DialogResult.Yes, Ui.Get<SaveFileDialog>(form, "saveFileDialog"), file);
+
+            Assert.Equal(new[] { "Do you wish to save the symbol table to a binary format file readable by the Citect driver?" }, messages);
+            Assert.Contains("We uploaded " + Device.Symbols().Count + " symbols and 0 datatypes", Log(form));
+            Assert.Contains("Saved symbol table to '" + file + "'", Log(form));
+            Assert.Equal(Device.Symbols(), Adr.ReadSymbols(File.ReadAllBytes(file)));
+            form.Close();
+        }
+    }
+}
