@@ -8,6 +8,7 @@ export DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
 dotnet build src/ADSConfig.csproj
 dotnet build stubs/AdsDevice/AdsDevice.csproj
 dotnet build tests/ADSConfig.Tests
+stubs/build.sh src/bin/Debug/net48 tests/ADSConfig.Tests/bin/Debug/net48
 
 cleanup() {
     if [ -n "${device:-}" ]; then kill "$device" 2>/dev/null || true; fi
@@ -27,7 +28,7 @@ ip -n ads-dev link set ads1 up
 ip -n ads-pc link set lo up
 ip -n ads-dev link set lo up
 
-export ADS_DEVICE_IP=10.200.0.2 ADS_NO_DEVICE_IP=127.0.0.1
+export ADS_DEVICE_IP=10.200.0.2 ADS_NO_DEVICE_IP=127.0.0.1 ADS_ROUTER=10.200.0.2
 export ADS_DEVICE_LOG="$PWD/tests/ADSConfig.Tests/bin/device.log"
 export ADS_DEVICE_SYMBOLS="$PWD/stubs/AdsDevice/symbols.txt"
 ip netns exec ads-dev mono stubs/AdsDevice/bin/Debug/net48/AdsDevice.exe --symbols "$ADS_DEVICE_SYMBOLS" > "$ADS_DEVICE_LOG" &

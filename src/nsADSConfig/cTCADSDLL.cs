@@ -214,7 +214,7 @@ namespace nsADSConfig
 
             cAmsAddress oAmsAddress = new cAmsAddress(sTargetAddress, usPort);
             byte[] bAmsAddress = oAmsAddress.GetBytes();
-            // Device name buffer is 16 bytes and is never decoded; Devname is left unchanged.
+            // Device name buffer is 16 bytes, handed on as ASCII with its NUL padding.
             byte[] bDevName = new byte[16];
             byte[] bAdsVersion = new byte[cAdsVersion.SizeOf];
 
@@ -223,6 +223,7 @@ namespace nsADSConfig
             if (iADSError == ADSERR_NOERR)
             {
                 AdsVersion = new cAdsVersion(bAdsVersion, 0);
+                Devname = Encoding.ASCII.GetString(bDevName);
             }
 
             if (iADSError != ADSERR_NOERR)

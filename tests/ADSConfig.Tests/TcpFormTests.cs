@@ -13,7 +13,7 @@ namespace nsADSConfig.Tests
     /// </summary>
     public class TcpFormTests
     {
-        static ADSConfig_Test_TCP OpenTcpForm()
+        internal static ADSConfig_Test_TCP OpenTcpForm()
         {
             File.Delete(Ui.IniPath);
             ADSConfig_Test_TCP form = new ADSConfig_Test_TCP();
@@ -26,27 +26,17 @@ namespace nsADSConfig.Tests
             return form;
         }
 
-        static List<string> Log(Form form)
-        {
-            return Ui.Get<ListView>(form, "listView_Result").Items.Cast<ListViewItem>().Select(row => row.SubItems[1].Text).ToList();
-        }
-
-        static ToolStripMenuItem Item(ToolStripMenuItem menu, string text)
-        {
-            return menu.DropDownItems.OfType<ToolStripMenuItem>().Single(item => item.Text == text);
-        }
-
         [Fact]
         public void ReadStatusAndVersionShowsTheDeviceOrTheErrorOfAnotherPort()
         {
             ADSConfig_Test_TCP form = OpenTcpForm();
 
             Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_TestOnce").PerformClick();
-            Assert.Contains("Device did respond ok, PLC version " + Device.Version + ", PLC name '" + Device.Host + "', ADS Status: " + Device.State + " (router setup seems to be ok)", Log(form));
+            Assert.Contains("Device did respond ok, PLC version " + Device.Version + ", PLC name '" + Device.Host + "', ADS Status: " + Device.State + " (router setup seems to be ok)", Ui.Log(form));
 
-            Item(Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_RemoteAMSPort"), "802").PerformClick();
+            Ui.Item(Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_RemoteAMSPort"), "802").PerformClick();
             Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_TestOnce").PerformClick();
-            Assert.Contains("We got an AMS/ADS error code in the response: 0x0006", Log(form));
+            Assert.Contains("We got an AMS/ADS error code in the response: 0x0006", Ui.Log(form));
             form.Close();
             Assert.Equal(802, IniFile.GetIniFileInt("General", "RemoteAMSPort", 0));
         }
@@ -59,14 +49,14 @@ namespace nsADSConfig.Tests
 
             continuous.PerformClick();
             Ui.Pump(2500);
-            Assert.Contains("Running continous test #2", Log(form));
-            Assert.Equal(2, Log(form).Count(line => line.StartsWith("Device did respond ok")));
+            Assert.Contains("Running continous test #2", Ui.Log(form));
+            Assert.Equal(2, Ui.Log(form).Count(line => line.StartsWith("Device did respond ok")));
 
             continuous.PerformClick();
             Assert.False(continuous.Checked);
-            int lines = Log(form).Count;
+            int lines = Ui.Log(form).Count;
             Ui.Pump(1500);
-            Assert.Equal(lines, Log(form).Count);
+            Assert.Equal(lines, Ui.Log(form).Count);
             form.Close();
         }
 
@@ -79,7 +69,7 @@ namespace nsADSConfig.Tests
 
             Assert.Equal(new[] { "(default)" }.Concat(addresses), adapters.DropDownItems.Cast<ToolStripItem>().Select(item => item.Text));
 
-            Item(adapters, addresses.Last()).PerformClick();
+            Ui.Item(adapters, addresses.Last()).PerformClick();
             Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_TestOnce").PerformClick();
             Assert.StartsWith("AMS from " + addresses.Last() + ":", Device.Log().Last());
             form.Close();
@@ -95,8 +85,8 @@ namespace nsADSConfig.Tests
                 DialogResult.Yes, Ui.Get<SaveFileDialog>(form, "saveFileDialog"), file);
 
             Assert.Equal(new[] { "Do you wish to save the symbol table to a binary format file readable by the Citect driver?" }, messages);
-            Assert.Contains("We uploaded " + Device.Symbols().Count + " symbols and 0 datatypes", Log(form));
-            Assert.Contains("Saved symbol table to '" + file + "'", Log(form));
+            Assert.Contains("We uploaded " + Device.Symbols().Count + " symbols and 0 datatypes", Ui.Log(form));
+            Assert.Contains("Saved symbol table to '" + file + "'", Ui.Log(form));
             Assert.Equal(Device.Symbols(), Adr.ReadSymbols(File.ReadAllBytes(file)));
             form.Close();
         }

@@ -28,6 +28,19 @@ namespace nsADSConfig.Tests
             throw new MissingFieldException(owner.GetType().Name, name);
         }
 
+        /// <summary>
+        /// The messages of a test form's log list.
+        /// </summary>
+        public static List<string> Log(Form form)
+        {
+            return Get<ListView>(form, "listView_Result").Items.Cast<ListViewItem>().Select(row => row.SubItems[1].Text).ToList();
+        }
+
+        public static ToolStripMenuItem Item(ToolStripMenuItem menu, string text)
+        {
+            return menu.DropDownItems.OfType<ToolStripMenuItem>().Single(item => item.Text == text);
+        }
+
         public static void Pump(int milliseconds = 50)
         {
             DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
