@@ -110,9 +110,9 @@ namespace nsADSConfig
             {
                 return false;
             }
-            // ASCII encoding replaces non-ASCII path characters with '?', and no terminating zero
-            // byte is appended.
-            byte[] szfileName = System.Text.Encoding.ASCII.GetBytes(sFileName);
+            // ASCII encoding replaces non-ASCII path characters with '?'; a terminating zero byte
+            // is appended for the native reader.
+            byte[] szfileName = System.Text.Encoding.ASCII.GetBytes(sFileName + "\0");
 
             iSymbolCount = _ParseAddressFile(szfileName, bCreateCitectArrays ? 1 : 0);
             if (iSymbolCount == -1)
