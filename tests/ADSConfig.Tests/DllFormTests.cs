@@ -57,19 +57,7 @@ namespace nsADSConfig.Tests
         public void ContinuousTestRunsRoundsUntilTheSecondClick()
         {
             ADSConfig_Test_DLL form = OpenDllForm();
-            ToolStripMenuItem continuous = Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_TestContinous");
-
-            continuous.PerformClick();
-            Ui.Pump(2500);
-            Assert.Contains("Running continous test #2", Ui.Log(form));
-            Assert.Equal(2, Ui.Log(form).Count(line => line.StartsWith("Device did respond ok")));
-
-            continuous.PerformClick();
-            Assert.False(continuous.Checked);
-            int lines = Ui.Log(form).Count;
-            Ui.Pump(1500);
-            Assert.Equal(lines, Ui.Log(form).Count);
-            form.Close();
+            Ui.RunContinuousTestUntilTheSecondClick(form);
         }
 
         [Fact]

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Helper;
 using nsADSConfig;
@@ -8,6 +10,35 @@ namespace nsADSConfig.Tests
 {
     public class MainWindowTests
     {
+        [Fact]
+        public void StartOpensTheMainWindowWithTheDefaultSettings()
+        {
+            File.Delete(Ui.IniPath);
+            ADSConfig_Main shown = null;
+            bool controlsShown = false;
+            string[] defaults = null;
+            Timer timer = new Timer { Interval = 200 };
+            timer.Tick += (sender, e) =>
+            {
+                shown = Application.OpenForms.OfType<ADSConfig_Main>().FirstOrDefault(form => form.Visible);
+                if (shown == null)
+                    return;
+                timer.Stop();
+                controlsShown = Ui.Get<Button>(shown, "button_Broadcast").Visible && Ui.Get<ListView>(shown, "listView_Devices").Visible && Ui.Get<Button>(shown, "button_AddRoute").Visible;
+                defaults = new[] { Ui.Get<TextBox>(shown, "textBox_UserName").Text, Ui.Get<TextBox>(shown, "textBox_LocalAMSAddress").Text,
+                    Ui.Get<RadioButton>(shown, "radioButton_RouteStatic").Checked.ToString(), Ui.Get<CheckBox>(shown, "checkBox_ShowTooltip").Checked.ToString() };
+                shown.Close();
+            };
+            timer.Start();
+
+            typeof(ADSConfig_Main).Assembly.GetType("nsADSConfig.ADSConfig").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+
+            Assert.NotNull(shown);
+            Assert.True(controlsShown);
+            Assert.True(shown.IsDisposed);
+            Assert.Equal(new[] { "Administrator", IPStuff.GetMyIPAddresses()[0] + ".1.1", "True", "True" }, defaults);
+        }
+
         [Fact]
         public void LoadShowsTheIniSettingsAndCloseWritesTheFieldsBack()
         {
@@ -38,21 +69,6 @@ namespace nsADSConfig.Tests
             Assert.Equal(1, IniFile.GetIniFileInt("General", "RouteStatic", -1));
             Assert.Equal(1, IniFile.GetIniFileInt("General", "ShowToolTip", -1));
             Assert.DoesNotContain("secret", File.ReadAllText(Ui.IniPath));
-        }
-
-        [Fact]
-        public void WithoutAnIniTheDefaultsShow()
-        {
-            File.Delete(Ui.IniPath);
-            ADSConfig_Main main = new ADSConfig_Main();
-            main.Show();
-            Ui.Pump();
-
-            Assert.Equal("Administrator", Ui.Get<TextBox>(main, "textBox_UserName").Text);
-            Assert.Equal(IPStuff.GetMyIPAddresses()[0] + ".1.1", Ui.Get<TextBox>(main, "textBox_LocalAMSAddress").Text);
-            Assert.True(Ui.Get<RadioButton>(main, "radioButton_RouteStatic").Checked);
-            Assert.True(Ui.Get<CheckBox>(main, "checkBox_ShowTooltip").Checked);
-            main.Dispose();
         }
 
         [Fact]

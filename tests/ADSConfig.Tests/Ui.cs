@@ -41,6 +41,27 @@ namespace nsADSConfig.Tests
             return menu.DropDownItems.OfType<ToolStripMenuItem>().Single(item => item.Text == text);
         }
 
+        /// <summary>
+        /// A test form's continuous test: the first click starts rounds, one a second, each
+        /// answered by the device; the second click stops them. The form is closed at the end.
+        /// </summary>
+        public static void RunContinuousTestUntilTheSecondClick(Form form)
+        {
+            ToolStripMenuItem continuous = Get<ToolStripMenuItem>(form, "toolStripMenuItem_TestContinous");
+
+            continuous.PerformClick();
+            Pump(2700);
+            Assert.Contains("Running continous test #2", Log(form));
+            Assert.True(Log(form).Count(line => line.StartsWith("Device did respond ok")) >= 2);
+
+            continuous.PerformClick();
+            Assert.False(continuous.Checked);
+            int lines = Log(form).Count;
+            Pump(1500);
+            Assert.Equal(lines, Log(form).Count);
+            form.Close();
+        }
+
         public static void Pump(int milliseconds = 50)
         {
             DateTime end = DateTime.Now.AddMilliseconds(milliseconds);
