@@ -74,9 +74,10 @@ namespace nsADSConfig
             textBox_RouteName.Text = IniFile.GetIniFileString("General", "RouteName", "");
             textBox_IPAddressOrHostName.Text = IniFile.GetIniFileString("General", "IPAddressOrHostName", "");
             textBox_UserName.Text = IniFile.GetIniFileString("General", "UserName", "Administrator");
-            // Only the static button is restored. If RouteStatic is 0, neither radio button is set
-            // from here, and CreateAndAddADSRoute reads only radioButton_RouteTemporary.
+            // Only RouteStatic is stored; the temporary button, which CreateAndAddADSRoute reads,
+            // takes the other state.
             radioButton_RouteStatic.Checked = IniFile.GetIniFileInt("General", "RouteStatic", 1) != 0 ? true : false;
+            radioButton_RouteTemporary.Checked = !radioButton_RouteStatic.Checked;
         }
 
         /// <summary>

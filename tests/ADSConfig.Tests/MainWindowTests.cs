@@ -53,7 +53,7 @@ namespace nsADSConfig.Tests
             Assert.Equal("Citect-Server", Ui.Get<TextBox>(main, "textBox_RouteName").Text);
             Assert.Equal("io-server", Ui.Get<TextBox>(main, "textBox_IPAddressOrHostName").Text);
             Assert.Equal("operator", Ui.Get<TextBox>(main, "textBox_UserName").Text);
-            Assert.False(Ui.Get<RadioButton>(main, "radioButton_RouteStatic").Checked);
+            Assert.True(Ui.Get<RadioButton>(main, "radioButton_RouteTemporary").Checked);
             Assert.False(Ui.Get<CheckBox>(main, "checkBox_ShowTooltip").Checked);
 
             Ui.Get<TextBox>(main, "textBox_DeviceAddress").Text = "plc-8";
