@@ -14,13 +14,17 @@ namespace nsADSConfig.Tests
         public void StartOpensTheMainWindowWithTheDefaultSettings()
         {
             File.Delete(Ui.IniPath);
+            Form[] before = Application.OpenForms.Cast<Form>().ToArray();
             ADSConfig_Main shown = null;
             bool controlsShown = false;
             string[] defaults = null;
             Timer timer = new Timer { Interval = 200 };
+            int ticks = 0;
             timer.Tick += (sender, e) =>
             {
-                shown = Application.OpenForms.OfType<ADSConfig_Main>().FirstOrDefault(form => form.Visible);
+                if (++ticks > 50)
+                    Application.ExitThread();
+                shown = Application.OpenForms.OfType<ADSConfig_Main>().FirstOrDefault(form => form.Visible && !before.Contains(form));
                 if (shown == null)
                     return;
                 timer.Stop();

@@ -24,7 +24,9 @@ namespace nsADSConfig.Tests
             ADSConfig_Main main = new ADSConfig_Main();
             main.Show();
             Assert.Empty(Ui.Answering(() => Ui.Get<Button>(main, "button_Symbols").PerformClick()));
-            return Ui.Get<ADSConfig_Symbol>(main, "SymbolForm");
+            ADSConfig_Symbol form = Ui.Get<ADSConfig_Symbol>(main, "SymbolForm");
+            form.FormClosed += (sender, e) => main.Dispose();
+            return form;
         }
 
         static string WriteSymbolFile()
@@ -143,7 +145,9 @@ namespace nsADSConfig.Tests
 
             Assert.Equal(0, IniFile.GetIniFileInt("SymbolForm", "Symbols_Comment", -1));
             Assert.Equal(1, IniFile.GetIniFileInt("SymbolForm", "Symbols_Type", -1));
-            Assert.False(((ToolStripMenuItem)Ui.Get<ToolStripMenuItem>(OpenSymbolForm(true), "toolStripMenuItem_SelectColumns").DropDownItems["Symbols_Comment"]).Checked);
+            ADSConfig_Symbol reopened = OpenSymbolForm(true);
+            Assert.False(((ToolStripMenuItem)Ui.Get<ToolStripMenuItem>(reopened, "toolStripMenuItem_SelectColumns").DropDownItems["Symbols_Comment"]).Checked);
+            reopened.Close();
         }
 
         [Fact]
