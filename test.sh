@@ -34,4 +34,4 @@ export ADS_DEVICE_SYMBOLS="$PWD/stubs/AdsDevice/symbols.txt"
 ip netns exec ads-dev mono stubs/AdsDevice/bin/Debug/net48/AdsDevice.exe --symbols "$ADS_DEVICE_SYMBOLS" > "$ADS_DEVICE_LOG" &
 device=$!
 sleep 1
-ip netns exec ads-pc xvfb-run -a dotnet test --no-build --blame-hang-timeout 2m --blame-hang-dump-type none tests/ADSConfig.Tests ${TEST_FILTER:+--filter "$TEST_FILTER"}
+ip netns exec ads-pc xvfb-run -a dotnet test --no-build --blame-hang-timeout 2m --blame-hang-dump-type none tests/ADSConfig.Tests
