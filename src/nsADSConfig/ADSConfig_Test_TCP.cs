@@ -47,6 +47,7 @@ namespace nsADSConfig
                     {
                         ((ToolStripMenuItem)toolStripMenuItem_Adapter.DropDownItems[0]).Checked = false;
                         MenuItem.Checked = true;
+                        sLocalIPAddress = ip.ToString();
                     }
                 }
             }

@@ -13,9 +13,10 @@ namespace nsADSConfig.Tests
     /// </summary>
     public class TcpFormTests
     {
-        internal static ADSConfig_Test_TCP OpenTcpForm()
+        internal static ADSConfig_Test_TCP OpenTcpForm(bool keepIni = false)
         {
-            File.Delete(Ui.IniPath);
+            if (!keepIni)
+                File.Delete(Ui.IniPath);
             ADSConfig_Test_TCP form = new ADSConfig_Test_TCP();
             form.CreateControl();
             form.sLocalAMSAddress = "1.2.3.4.1.1";
@@ -61,6 +62,13 @@ namespace nsADSConfig.Tests
             Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_TestOnce").PerformClick();
             Assert.StartsWith("AMS from " + addresses.Last() + ":", Device.Log().Last());
             form.Close();
+
+            form = OpenTcpForm(keepIni: true);
+            Assert.True(Ui.Item(Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_Adapter"), addresses.Last()).Checked);
+            Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_TestOnce").PerformClick();
+            Assert.StartsWith("AMS from " + addresses.Last() + ":", Device.Log().Last());
+            form.Close();
+            Assert.Equal(addresses.Last(), IniFile.GetIniFileString("General", "LocalEndPointAdapter", ""));
         }
 
         [Fact]
