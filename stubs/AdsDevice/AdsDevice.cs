@@ -1,6 +1,6 @@
 // Stand-in for an ADS device (a controller and its router), so that ADSConfig can be tried and
 // tested without hardware. It is not a controller: it answers the requests ADSConfig sends, from
-// its command line settings and a symbol list file, and prints one line for each request it answers.
+// fixed settings and a symbol list file, and prints one line for each request it answers.
 //   UDP 48899: search (command 1) and add route (command 6).
 //   TCP 48898 (AMS/TCP): read device info, read state, and reads of the symbol upload index groups.
 using System;
@@ -16,50 +16,33 @@ namespace AdsDevice
 {
     static class Program
     {
-        static byte[] netId;
-        static string hostName = "ADS-DEVICE";
-        static byte[] version = { 3, 1, 0xB8, 0x0F };   // 3.1.4024
-        static ushort adsState = 5;                   // Run
-        static ushort plcPort = 801;
-        static string userName = "Administrator";
-        static string password = "1";
+        static readonly byte[] netId = { 5, 0, 0, 1, 1, 1 };
+        static readonly string hostName = "ADS-DEVICE";
+        static readonly byte[] version = { 3, 1, 0xB8, 0x0F };  // 3.1.4024
+        static readonly ushort adsState = 5;                    // Run
+        static readonly ushort plcPort = 801;
+        static readonly string userName = "Administrator";
+        static readonly string password = "1";
         static byte[] symbolTable;
         static int symbolCount;
 
         static int Main(string[] args)
         {
-            string netIdText = "5.0.0.1.1.1";
             string symbolFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "symbols.txt");
-            for (int i = 0; i + 1 < args.Length; i += 2)
+            if (args.Length == 2 && args[0] == "--symbols")
+                symbolFile = args[1];
+            else if (args.Length != 0)
             {
-                string value = args[i + 1];
-                switch (args[i])
-                {
-                    case "--netid": netIdText = value; break;
-                    case "--host": hostName = value; break;
-                    case "--version":
-                        string[] parts = value.Split('.');
-                        version = new byte[] { byte.Parse(parts[0]), byte.Parse(parts[1]), 0, 0 };
-                        BitConverter.GetBytes(ushort.Parse(parts[2])).CopyTo(version, 2);
-                        break;
-                    case "--state": adsState = ushort.Parse(value); break;
-                    case "--port": plcPort = ushort.Parse(value); break;
-                    case "--user": userName = value; break;
-                    case "--password": password = value; break;
-                    case "--symbols": symbolFile = value; break;
-                    default:
-                        Console.Error.WriteLine("usage: AdsDevice [--netid a.b.c.d.e.f] [--host name] [--version 3.1.4024] [--state 5] [--port 801] [--user name] [--password text] [--symbols file]");
-                        return 2;
-                }
+                Console.Error.WriteLine("usage: AdsDevice [--symbols file]");
+                return 2;
             }
-            netId = netIdText.Split('.').Select(byte.Parse).ToArray();
             BuildSymbolTable(symbolFile);
 
             UdpClient udp = new UdpClient(new IPEndPoint(IPAddress.Any, 48899));
             TcpListener tcp = new TcpListener(IPAddress.Any, 48898);
             tcp.Start();
             new Thread(() => { while (true) { TcpClient client = tcp.AcceptTcpClient(); new Thread(() => ServeAms(client)) { IsBackground = true }.Start(); } }) { IsBackground = true }.Start();
-            Console.WriteLine("ADS device stand-in {0} ({1}), {2} symbols, listening on UDP 48899 and TCP 48898", hostName, netIdText, symbolCount);
+            Console.WriteLine("ADS device stand-in {0} ({1}), {2} symbols, listening on UDP 48899 and TCP 48898", hostName, string.Join(".", netId), symbolCount);
 
             while (true)
             {

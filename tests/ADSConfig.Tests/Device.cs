@@ -8,7 +8,7 @@ namespace nsADSConfig.Tests
 {
     /// <summary>
     /// The device stand-in that test.sh starts: its address and log come from the environment, its
-    /// NetId, host name, version and state are the stand-in's defaults.
+    /// NetId, host name, version and state are the stand-in's fixed values.
     /// </summary>
     public static class Device
     {
