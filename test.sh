@@ -14,6 +14,7 @@ cleanup() {
     if [ -n "${device:-}" ]; then kill "$device" 2>/dev/null || true; fi
     ip netns del ads-pc 2>/dev/null || true
     ip netns del ads-dev 2>/dev/null || true
+    rm -rf /etc/netns/ads-pc
 }
 trap cleanup EXIT
 cleanup
@@ -27,8 +28,11 @@ ip -n ads-pc link set ads0 up
 ip -n ads-dev link set ads1 up
 ip -n ads-pc link set lo up
 ip -n ads-dev link set lo up
+# In ads-pc the device's host name resolves to an IPv6 address first, then to its IPv4 address.
+mkdir -p /etc/netns/ads-pc
+{ cat /etc/hosts; echo "::1 ads-device"; echo "10.200.0.2 ads-device"; } > /etc/netns/ads-pc/hosts
 
-export ADS_DEVICE_IP=10.200.0.2 ADS_NO_DEVICE_IP=127.0.0.1 ADS_ROUTER=10.200.0.2
+export ADS_DEVICE_IP=10.200.0.2 ADS_DEVICE_NAME=ads-device ADS_NO_DEVICE_IP=127.0.0.1 ADS_ROUTER=10.200.0.2
 export ADS_DEVICE_LOG="$PWD/tests/ADSConfig.Tests/bin/device.log"
 export ADS_DEVICE_SYMBOLS="$PWD/stubs/AdsDevice/symbols.txt"
 ip netns exec ads-dev mono stubs/AdsDevice/bin/Debug/net48/AdsDevice.exe --symbols "$ADS_DEVICE_SYMBOLS" > "$ADS_DEVICE_LOG" &

@@ -139,14 +139,14 @@ namespace ADSConfig
             try
             {
                 // If GetHostAddresses fails, GetHostEntry is tried before the input is rejected.
-                // Only the first resolved address is used.
-                ipResolvedAddress = Dns.GetHostAddresses(this.textBox_DeviceAddress.Text)[0];
+                // Only the first resolved IPv4 address is used, since the search socket is IPv4.
+                ipResolvedAddress = Dns.GetHostAddresses(this.textBox_DeviceAddress.Text).First(ip => ip.AddressFamily == AddressFamily.InterNetwork);
             }
             catch
             {
                 try
                 {
-                    ipResolvedAddress = Dns.GetHostEntry(this.textBox_DeviceAddress.Text).AddressList[0];
+                    ipResolvedAddress = Dns.GetHostEntry(this.textBox_DeviceAddress.Text).AddressList.First(ip => ip.AddressFamily == AddressFamily.InterNetwork);
                 }
                 catch
                 {
@@ -202,13 +202,13 @@ namespace ADSConfig
             System.Net.IPAddress ipDestinationAddress;
             try
             {
-                ipDestinationAddress = Dns.GetHostAddresses(this.textBox_DeviceAddress.Text)[0];
+                ipDestinationAddress = Dns.GetHostAddresses(this.textBox_DeviceAddress.Text).First(ip => ip.AddressFamily == AddressFamily.InterNetwork);
             }
             catch
             {
                 try
                 {
-                    ipDestinationAddress = Dns.GetHostEntry(this.textBox_DeviceAddress.Text).AddressList[0];
+                    ipDestinationAddress = Dns.GetHostEntry(this.textBox_DeviceAddress.Text).AddressList.First(ip => ip.AddressFamily == AddressFamily.InterNetwork);
                 }
                 catch
                 {
@@ -593,6 +593,7 @@ namespace ADSConfig
             ADSTest.sRemoteAMSAddress = this.listView_Devices.SelectedItems[0].SubItems[2].Text;
             ADSTest.Text = "Device " + this.listView_Devices.SelectedItems[0].SubItems[0].Text + " (IP " + ADSTest.sRemoteIPAddress + " / AMS id " + ADSTest.sRemoteAMSAddress + ")";
             ADSTest.ShowDialog(this);
+            ADSTest.Dispose();
         }
         #endregion
         

@@ -381,6 +381,11 @@ namespace ADSConfig
 
 					SysLog(LogIcon.Info, "Connection was closed");
 				}
+				else if (sTwinCAT != null)
+				{
+					sTwinCAT.Close();
+					sTwinCAT = null;
+				}
 
 				ipepRemote = null;
 				ipepLocal = null;
@@ -535,7 +540,7 @@ namespace ADSConfig
 				dtTimeout = dtTimeout.AddMilliseconds(iTimeout);
 
 				// Try to receive response headers
-				while ((DateTime.Now < dtTimeout) && (RxAmsTcpHeader == null) && (RxAmsHeader == null))
+				while ((DateTime.Now < dtTimeout) && ((RxAmsTcpHeader == null) || (RxAmsHeader == null)))
 				{
 					// Wait briefly for some data
 					while (sTwinCAT.Poll(250, SelectMode.SelectRead) && (iADSErrorCode == 0))
@@ -815,34 +820,34 @@ namespace ADSConfig
 
 								if (saveFileDialog.ShowDialog() == DialogResult.OK)
 								{
-									IniFile.WriteIniFileString("General", "InitialDirectory", saveFileDialog.InitialDirectory);
+									IniFile.WriteIniFileString("General", "InitialDirectory", Path.GetDirectoryName(saveFileDialog.FileName));
 
 									// try to create the file
 									try
 									{
-										BinaryWriter OutFile = new BinaryWriter(new FileStream(saveFileDialog.FileName, FileMode.Create));
+										using (BinaryWriter OutFile = new BinaryWriter(new FileStream(saveFileDialog.FileName, FileMode.Create)))
+										{
+											// Header to know this is not an empty file
+											uint uiFileFormatVersion = 1;
+											// File layout: the uint format version 1, then the symbol
+											// version byte, then the upload info structure, then the
+											// symbol table, then the data type table. Each block
+											// leaves out its read response header.
+											OutFile.Write(uiFileFormatVersion);
 
-										// Header to know this is not an empty file
-										uint uiFileFormatVersion = 1;
-										// File layout: the uint format version 1, then the symbol
-										// version byte, then the upload info structure, then the
-										// symbol table, then the data type table. Each block
-										// leaves out its read response header.
-										OutFile.Write(uiFileFormatVersion);
+											// Write the version of the Uplod
+											OutFile.Write(bResultBuffer, cAdsReadResponse.SizeOf, 1);
 
-										// Write the version of the Uplod
-										OutFile.Write(bResultBuffer, cAdsReadResponse.SizeOf, 1);
+											// Write the cAdsSymbolUploadInfo2 structure
+											OutFile.Write(bUploadInfoBuffer, cAdsReadResponse.SizeOf, cAdsSymbolUploadInfo2.SizeOf);
 
-										// Write the cAdsSymbolUploadInfo2 structure
-										OutFile.Write(bUploadInfoBuffer, cAdsReadResponse.SizeOf, cAdsSymbolUploadInfo2.SizeOf);
+											// Write the symbol table data
+											OutFile.Write(bSymbolBuffer, cAdsReadResponse.SizeOf, (int)adsUploadInfo2.nSymSize);
 
-										// Write the symbol table data
-										OutFile.Write(bSymbolBuffer, cAdsReadResponse.SizeOf, (int)adsUploadInfo2.nSymSize);
+											// Write the data type table data and close the file
+											OutFile.Write(bResultBuffer2, cAdsReadResponse.SizeOf, (int)adsUploadInfo2.nDatatypeSize);
 
-										// Write the data type table data and close the file
-										OutFile.Write(bResultBuffer2, cAdsReadResponse.SizeOf, (int)adsUploadInfo2.nDatatypeSize);
-
-										OutFile.Close();
+										}
 
 										SysLog(LogIcon.Info, "Saved symbol table to '" + saveFileDialog.FileName + "'");
 									}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.Net;
@@ -151,17 +152,17 @@ namespace nsADSConfig
 
             IPAddress IPAddr;
             // GetHostAddresses is tried first and GetHostEntry is the fallback. Only when both
-            // throw, or return no address, is the lookup reported as failed. The first returned
-            // address is used.
+            // throw, or return no IPv4 address, is the lookup reported as failed. The first
+            // returned IPv4 address is used, since the search socket is IPv4.
             try
             {
-                IPAddr = Dns.GetHostAddresses(textBox_DeviceAddress.Text)[0];
+                IPAddr = Dns.GetHostAddresses(textBox_DeviceAddress.Text).First(ip => ip.AddressFamily == AddressFamily.InterNetwork);
             }
             catch
             {
                 try
                 {
-                    IPAddr = Dns.GetHostEntry(textBox_DeviceAddress.Text).AddressList[0];
+                    IPAddr = Dns.GetHostEntry(textBox_DeviceAddress.Text).AddressList.First(ip => ip.AddressFamily == AddressFamily.InterNetwork);
                 }
                 catch
                 {
@@ -247,13 +248,13 @@ namespace nsADSConfig
             IPAddress IPAddr;
             try
             {
-                IPAddr = Dns.GetHostAddresses(textBox_DeviceAddress.Text)[0];
+                IPAddr = Dns.GetHostAddresses(textBox_DeviceAddress.Text).First(ip => ip.AddressFamily == AddressFamily.InterNetwork);
             }
             catch
             {
                 try
                 {
-                    IPAddr = Dns.GetHostEntry(textBox_DeviceAddress.Text).AddressList[0];
+                    IPAddr = Dns.GetHostEntry(textBox_DeviceAddress.Text).AddressList.First(ip => ip.AddressFamily == AddressFamily.InterNetwork);
                 }
                 catch
                 {
@@ -646,6 +647,7 @@ namespace nsADSConfig
                 " (IP " + TCPForm.sRemoteIPAddress + " / AMS id " + TCPForm.sRemoteAMSAddress + ")";
 
             TCPForm.ShowDialog(this);
+            TCPForm.Dispose();
         }
 
         /// <summary>
@@ -688,6 +690,7 @@ namespace nsADSConfig
                 " (AMS id " + DLLForm.sRemoteAMSAddress + ")";
 
             DLLForm.ShowDialog(this);
+            DLLForm.Dispose();
         }
 
         private void textBox_LocalAMSAddress_TextChanged(object sender, EventArgs e)

@@ -71,7 +71,7 @@ namespace nsADSConfig {
       // The directory is shared with the save dialog under the same "General" key.
       this.openFileDialog.InitialDirectory = Helper.IniFile.GetIniFileString("General", "InitialDirectory", this.openFileDialog.InitialDirectory);
       if (this.openFileDialog.ShowDialog() == DialogResult.OK) {
-        Helper.IniFile.WriteIniFileString("General", "InitialDirectory", this.openFileDialog.InitialDirectory);
+        Helper.IniFile.WriteIniFileString("General", "InitialDirectory", System.IO.Path.GetDirectoryName(this.openFileDialog.FileName));
         int iSymbols = 0;
         Cursor.Current = Cursors.WaitCursor;
         // Lets the wait cursor paint before the blocking parse starts.
@@ -189,7 +189,7 @@ namespace nsADSConfig {
       // If no file has been opened yet, the suggested name is just ".txt".
       this.saveFileDialog.FileName = System.IO.Path.GetFileNameWithoutExtension(this.openFileDialog.FileName) + ".txt";
       if (this.saveFileDialog.ShowDialog() == DialogResult.OK) {
-        Helper.IniFile.WriteIniFileString("General", "InitialDirectory", this.saveFileDialog.InitialDirectory);
+        Helper.IniFile.WriteIniFileString("General", "InitialDirectory", System.IO.Path.GetDirectoryName(this.saveFileDialog.FileName));
         try {
           // save the data
           GetAllSelectedItems();
@@ -201,8 +201,10 @@ namespace nsADSConfig {
               System.IO.File.WriteAllText(this.saveFileDialog.FileName, OutputString, System.Text.Encoding.GetEncoding("ISO-8859-1"));
             }
           // save the last direcory used
-          Helper.IniFile.WriteIniFileString("General", "InitialDirectory", this.openFileDialog.InitialDirectory);
-        } catch {}
+          Helper.IniFile.WriteIniFileString("General", "InitialDirectory", System.IO.Path.GetDirectoryName(this.saveFileDialog.FileName));
+        } catch {
+          MessageBox.Show("Failed to save file '" + this.saveFileDialog.FileName + "'", "Save failed", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
       }
       }
       }

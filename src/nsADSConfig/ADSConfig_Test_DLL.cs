@@ -428,7 +428,7 @@ namespace nsADSConfig
                                 if (saveFileDialog.ShowDialog() == DialogResult.OK)
                                 {
                                     // Save new folder for next time
-                                    Helper.IniFile.WriteIniFileString("General", "InitialDirectory", saveFileDialog.InitialDirectory);
+                                    Helper.IniFile.WriteIniFileString("General", "InitialDirectory", Path.GetDirectoryName(saveFileDialog.FileName));
 
                                     // Create the new file
                                     try
@@ -439,26 +439,24 @@ namespace nsADSConfig
                                         // bytes of symbols and nDatatypeSize bytes of data types.
                                         // Anything reading the file relies on this order and these
                                         // sizes.
-                                        BinaryWriter bw = new BinaryWriter(new FileStream(saveFileDialog.FileName, FileMode.Create));
+                                        using (BinaryWriter bw = new BinaryWriter(new FileStream(saveFileDialog.FileName, FileMode.Create)))
+                                        {
+                                            // We save a file format version as a long at the start
+                                            UInt32 uiFileFormat = 1;
+                                            bw.Write(uiFileFormat);
 
-                                        // We save a file format version as a long at the start
-                                        UInt32 uiFileFormat = 1;
-                                        bw.Write(uiFileFormat);
+                                            // Save symbol table version
+                                            bw.Write(bDataVersion, 0, (int)1);
 
-                                        // Save symbol table version
-                                        bw.Write(bDataVersion, 0, (int)1);
+                                            // Save cAdsSymUploadInfo2
+                                            bw.Write(cAdsSymUploadInfo2_array, 0, cAdsSymbolUploadInfo2.SizeOf);
 
-                                        // Save cAdsSymUploadInfo2
-                                        bw.Write(cAdsSymUploadInfo2_array, 0, cAdsSymbolUploadInfo2.SizeOf);
+                                            // Save symbols
+                                            bw.Write(byteADSSymbolTable_array, 0, (int)cAdsSymUploadInfo2.nSymSize);
 
-                                        // Save symbols
-                                        bw.Write(byteADSSymbolTable_array, 0, (int)cAdsSymUploadInfo2.nSymSize);
-
-                                        // Save data types
-                                        bw.Write(byteADSDataTypeTable_array, 0, (int)cAdsSymUploadInfo2.nDatatypeSize);
-
-                                        // Shut it down
-                                        bw.Close();
+                                            // Save data types
+                                            bw.Write(byteADSDataTypeTable_array, 0, (int)cAdsSymUploadInfo2.nDatatypeSize);
+                                        }
 
                                         SysLog(LogIcon.Info, "Saved symbol table to '" + saveFileDialog.FileName + "'");
                                     }

@@ -370,14 +370,19 @@ namespace nsADSConfig
 
             try
             {
-                // The socket is closed only while connected, but the endpoints are cleared in
-                // every case.
+                // The socket and the endpoints are cleared in every case, but only a connected
+                // socket logs its close.
                 if ((sTwinCAT != null) && (sTwinCAT.Connected))
                 {
                     sTwinCAT.Close();
                     sTwinCAT = null;
 
                     SysLog(LogIcon.Info, "Connection was closed");
+                }
+                else if (sTwinCAT != null)
+                {
+                    sTwinCAT.Close();
+                    sTwinCAT = null;
                 }
                 ipepRemote = null;
                 ipepLocal = null;
@@ -538,7 +543,7 @@ namespace nsADSConfig
 
                 // The loop stops as soon as both headers are parsed. Poll takes microseconds, so
                 // each inner wait is only 250 µs and the outer loop spins until the deadline.
-                while ((Timeout > DateTime.Now) && (TCPHeader_Rx == null) && (ADSHeader_Rx == null))
+                while ((Timeout > DateTime.Now) && ((TCPHeader_Rx == null) || (ADSHeader_Rx == null)))
                 {
                     // Wait until response is available
                     while ((sTwinCAT.Poll(250, SelectMode.SelectRead)) && (iADSErrorCode == 0))
@@ -621,6 +626,7 @@ namespace nsADSConfig
                                                 iADSErrorCode = 1792; // We got a response, but we could'nt parse it, thus we treat it as response error regarding last command
                                                 break;
                                             }
+                                            iTotalRxBytes2 += iBytesRead;
                                             SysLog(LogIcon.Info, "We received unexpected data (" + iBytesRead + " bytes): " + ShowDataInHex(bRxUnexpected, 0, iBytesRead, 40));
                                         }
                                     }
@@ -812,17 +818,17 @@ namespace nsADSConfig
                                         // version byte, the upload info structure, the symbol
                                         // table and the datatype table. Each part is written
                                         // without its read response header.
-                                        BinaryWriter writer = new BinaryWriter(File.Open(saveFileDialog.FileName, FileMode.Create));
-
-                                        UInt32 ulVersion = 0x0001;
-                                        writer.Write(ulVersion);
-                                        writer.Write(bRxDataVersion, cAdsReadResponse.SizeOf, 1);
-                                        writer.Write(bRxDataUploadInfo2, cAdsReadResponse.SizeOf, cAdsSymbolUploadInfo2.SizeOf);
-                                        // The int casts are within range because of the size check
-                                        // above.
-                                        writer.Write(bRxDataSymbols, cAdsReadResponse.SizeOf, (int)AdsSymbolUploadInfo2.nSymSize);
-                                        writer.Write(bRxDataDatatypes, cAdsReadResponse.SizeOf, (int)AdsSymbolUploadInfo2.nDatatypeSize);
-                                        writer.Close();
+                                        using (BinaryWriter writer = new BinaryWriter(File.Open(saveFileDialog.FileName, FileMode.Create)))
+                                        {
+                                            UInt32 ulVersion = 0x0001;
+                                            writer.Write(ulVersion);
+                                            writer.Write(bRxDataVersion, cAdsReadResponse.SizeOf, 1);
+                                            writer.Write(bRxDataUploadInfo2, cAdsReadResponse.SizeOf, cAdsSymbolUploadInfo2.SizeOf);
+                                            // The int casts are within range because of the size check
+                                            // above.
+                                            writer.Write(bRxDataSymbols, cAdsReadResponse.SizeOf, (int)AdsSymbolUploadInfo2.nSymSize);
+                                            writer.Write(bRxDataDatatypes, cAdsReadResponse.SizeOf, (int)AdsSymbolUploadInfo2.nDatatypeSize);
+                                        }
                                         SysLog(LogIcon.Info, "Saved symbol table to '" + saveFileDialog.FileName + "'");
 
                                     }

@@ -18,6 +18,7 @@ namespace nsADSConfig.Tests
         public const string State = "Run";
 
         public static string Ip { get { return Environment.GetEnvironmentVariable("ADS_DEVICE_IP"); } }
+        public static string Name { get { return Environment.GetEnvironmentVariable("ADS_DEVICE_NAME"); } }
         public static string NoDeviceIp { get { return Environment.GetEnvironmentVariable("ADS_NO_DEVICE_IP"); } }
 
         public static List<string> Log()

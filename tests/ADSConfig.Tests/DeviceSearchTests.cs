@@ -11,16 +11,16 @@ namespace nsADSConfig.Tests
     /// </summary>
     public class DeviceSearchTests
     {
-        static ADSConfig_Main OpenMain()
+        static T OpenMain<T>() where T : Form, new()
         {
             File.Delete(Ui.IniPath);
-            ADSConfig_Main main = new ADSConfig_Main();
+            T main = new T();
             main.Show();
             Ui.Pump();
             return main;
         }
 
-        static ListViewItem[] Rows(ADSConfig_Main main)
+        static ListViewItem[] Rows(Form main)
         {
             return Ui.Get<ListView>(main, "listView_Devices").Items.Cast<ListViewItem>().ToArray();
         }
@@ -33,7 +33,7 @@ namespace nsADSConfig.Tests
         [Fact]
         public void BroadcastSearchListsTheDevice()
         {
-            ADSConfig_Main main = OpenMain();
+            ADSConfig_Main main = OpenMain<ADSConfig_Main>();
 
             Assert.Empty(Ui.Answering(() => Ui.Get<Button>(main, "button_Broadcast").PerformClick()));
 
@@ -42,14 +42,17 @@ namespace nsADSConfig.Tests
         }
 
         [Fact]
-        public void FindDeviceByAddressOrRefusesANameThatDoesNotResolve()
+        public void FindDeviceByAddressOrHostNameOrRefusesANameThatDoesNotResolve()
         {
-            ADSConfig_Main main = OpenMain();
+            ADSConfig_Main main = OpenMain<ADSConfig_Main>();
             TextBox address = Ui.Get<TextBox>(main, "textBox_DeviceAddress");
 
-            address.Text = Device.Ip;
-            Assert.Empty(Ui.Answering(() => Ui.Get<Button>(main, "button_FindDevice").PerformClick()));
-            Assert.True(IsTheDevice(Assert.Single(Rows(main))));
+            foreach (string device in new[] { Device.Ip, Device.Name })
+            {
+                address.Text = device;
+                Assert.Empty(Ui.Answering(() => Ui.Get<Button>(main, "button_FindDevice").PerformClick()));
+                Assert.True(IsTheDevice(Assert.Single(Rows(main))), device);
+            }
 
             int logLines = Device.Log().Count;
             address.Text = "no-such-device.invalid";
@@ -59,7 +62,7 @@ namespace nsADSConfig.Tests
             main.Dispose();
         }
 
-        static string[] AddRoute(ADSConfig_Main main, string routeName, string password, bool temporary)
+        static string[] AddRoute(Form main, string routeName, string password, bool temporary)
         {
             Ui.Get<TextBox>(main, "textBox_RouteName").Text = routeName;
             Ui.Get<TextBox>(main, "textBox_IPAddressOrHostName").Text = "io-server";
@@ -69,15 +72,16 @@ namespace nsADSConfig.Tests
         }
 
         [Fact]
-        public void AddRouteWithTheRightPasswordAddsAStaticOrTemporaryRoute()
+        public void AddRouteWithTheRightPasswordAddsAStaticRouteByAddressOrATemporaryOneByHostName()
         {
-            ADSConfig_Main main = OpenMain();
+            ADSConfig_Main main = OpenMain<ADSConfig_Main>();
             Ui.Get<TextBox>(main, "textBox_DeviceAddress").Text = Device.Ip;
             string netId = Ui.Get<TextBox>(main, "textBox_LocalAMSAddress").Text;
 
             Assert.Equal(new[] { "Route was added to the remote device." }, AddRoute(main, "Citect-Static", "1", false));
             Assert.Equal("route added: name 'Citect-Static', NetId " + netId + ", host 'io-server', static", Device.Log().Last());
 
+            Ui.Get<TextBox>(main, "textBox_DeviceAddress").Text = Device.Name;
             Assert.Equal(new[] { "Route was added to the remote device." }, AddRoute(main, "Citect-Temporary", "1", true));
             Assert.Equal("route added: name 'Citect-Temporary', NetId " + netId + ", host 'io-server', temporary", Device.Log().Last());
             main.Dispose();
@@ -86,7 +90,7 @@ namespace nsADSConfig.Tests
         [Fact]
         public void AddRouteReportsAWrongPasswordAnEmptyRouteNameAndASilentDevice()
         {
-            ADSConfig_Main main = OpenMain();
+            ADSConfig_Main main = OpenMain<ADSConfig_Main>();
             TextBox address = Ui.Get<TextBox>(main, "textBox_DeviceAddress");
             address.Text = Device.Ip;
 
@@ -103,9 +107,24 @@ namespace nsADSConfig.Tests
         }
 
         [Fact]
+        public void TheOlderMainWindowFindsTheDeviceAndAddsARouteByHostName()
+        {
+            global::ADSConfig.ADSConfig_Main main = OpenMain<global::ADSConfig.ADSConfig_Main>();
+            Ui.Get<TextBox>(main, "textBox_DeviceAddress").Text = Device.Name;
+            string netId = Ui.Get<TextBox>(main, "textBox_LocalAMSAddress").Text;
+
+            Assert.Empty(Ui.Answering(() => Ui.Get<Button>(main, "button_FindDevice").PerformClick()));
+            Assert.True(IsTheDevice(Assert.Single(Rows(main))));
+
+            Assert.Equal(new[] { "Route was added to the remote device." }, AddRoute(main, "Citect-Older", "1", false));
+            Assert.Equal("route added: name 'Citect-Older', NetId " + netId + ", host 'io-server', static", Device.Log().Last());
+            main.Dispose();
+        }
+
+        [Fact]
         public void TestButtonsNeedAnAddressARowAndForTcpAValidLocalAmsAddress()
         {
-            ADSConfig_Main main = OpenMain();
+            ADSConfig_Main main = OpenMain<ADSConfig_Main>();
             Button tcp = Ui.Get<Button>(main, "button_Test_TCP"), dll = Ui.Get<Button>(main, "button_Test_DLL");
             TextBox localAms = Ui.Get<TextBox>(main, "textBox_LocalAMSAddress");
             ListViewItem row = Ui.Get<ListView>(main, "listView_Devices").Items.Add("PLC");

@@ -119,7 +119,7 @@ namespace nsADSConfig.Tests
         }
 
         [Fact]
-        public void SelectedRowsAreSavedAndCopiedWithTheCheckedColumns()
+        public void SelectedRowsAreSavedAndCopiedWithTheCheckedColumnsAndAFailedSaveIsShown()
         {
             ADSConfig_Symbol form = OpenSymbolForm();
             OpenFile(form, WriteSymbolFile());
@@ -134,10 +134,15 @@ namespace nsADSConfig.Tests
             string expected = string.Join("\r\n", list.Items.Cast<ListViewItem>().Select(row => row.Text + "\t" + row.SubItems[1].Text + "\t" + row.SubItems[3].Text));
             Assert.Contains("MAIN.bStart\tBOOL\tDIGITAL", expected);
             string txt = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid() + ".txt"), csv = Path.ChangeExtension(txt, ".csv");
+            Func<string, List<string>> save = file => Ui.Answering(() => Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_SaveTo").PerformClick(),
+                DialogResult.OK, Ui.Get<SaveFileDialog>(form, "saveFileDialog"), file);
             foreach (string file in new[] { txt, csv })
-                Ui.Answering(() => Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_SaveTo").PerformClick(), DialogResult.OK, Ui.Get<SaveFileDialog>(form, "saveFileDialog"), file);
+                Assert.Empty(save(file));
             Assert.Equal(expected, File.ReadAllText(txt));
             Assert.Equal(expected.Replace('\t', ';'), File.ReadAllText(csv));
+            Ui.Get<SaveFileDialog>(form, "saveFileDialog").OverwritePrompt = false;
+            using (new FileStream(txt, FileMode.Open, FileAccess.Read, FileShare.None))
+                Assert.Contains("Failed to save file '" + txt + "'", save(txt));
 
             Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_CopyToClipBoard").PerformClick();
             Assert.Equal(expected, Clipboard.GetText());

@@ -1,6 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Helper;
 using Xunit;
@@ -40,6 +45,54 @@ namespace nsADSConfig.Tests
             Assert.Contains("We got an AMS/ADS error code in the response: 0x0006", Ui.Log(form));
             form.Close();
             Assert.Equal(802, IniFile.GetIniFileInt("General", "RemoteAMSPort", 0));
+        }
+
+        /// <summary>
+        /// Relays one connection from loopback to the device and hands each answer on in two
+        /// pieces: the AMS/TCP header, then after a pause the rest.
+        /// </summary>
+        static TcpListener SplittingRelay()
+        {
+            TcpListener relay = new TcpListener(IPAddress.Loopback, 48898);
+            relay.Start();
+            Task.Run(() =>
+            {
+                using (TcpClient form = relay.AcceptTcpClient())
+                using (TcpClient device = new TcpClient(Device.Ip, 48898))
+                {
+                    form.NoDelay = true;
+                    byte[] request;
+                    while ((request = ReadPacket(form.GetStream())) != null)
+                    {
+                        device.GetStream().Write(request, 0, request.Length);
+                        byte[] answer = ReadPacket(device.GetStream());
+                        form.GetStream().Write(answer, 0, 6);
+                        Thread.Sleep(100);
+                        form.GetStream().Write(answer, 6, answer.Length - 6);
+                    }
+                }
+            });
+            return relay;
+        }
+
+        static byte[] ReadPacket(Stream stream)
+        {
+            BinaryReader reader = new BinaryReader(stream);
+            byte[] header = reader.ReadBytes(6);
+            return header.Length < 6 ? null : header.Concat(reader.ReadBytes(BitConverter.ToInt32(header, 2))).ToArray();
+        }
+
+        [Fact]
+        public void AnAnswerWhoseHeadersArriveInPiecesIsRead()
+        {
+            TcpListener relay = SplittingRelay();
+            ADSConfig_Test_TCP form = OpenTcpForm();
+            form.sRemoteIPAddress = IPAddress.Loopback.ToString();
+
+            Ui.Get<ToolStripMenuItem>(form, "toolStripMenuItem_TestOnce").PerformClick();
+            Assert.Contains("Device did respond ok, PLC version " + Device.Version + ", PLC name '" + Device.Host + "', ADS Status: " + Device.State + " (router setup seems to be ok)", Ui.Log(form));
+            form.Close();
+            relay.Stop();
         }
 
         [Fact]
