@@ -146,7 +146,7 @@ namespace ADSConfig
 		private void ADSConfig_Test_FormClosing(object sender, FormClosingEventArgs e)
 		{
 			// Disconnect if connected
-			DisonnectDevice();
+			DisconnectDevice();
 
 			// The scroll option and the selected local adapter are saved here and read again in
 			// the Load handler.
@@ -169,7 +169,7 @@ namespace ADSConfig
 				timer_TestComms.Enabled = false;
 
 				// Disconnect if connected
-				DisonnectDevice();
+				DisconnectDevice();
 
 				// Uncheck the menu item
 				toolStripMenuItem_TestContinous.Checked = false;
@@ -195,7 +195,7 @@ namespace ADSConfig
 				TestComms_Once();
 
 				// Disconnect if connected
-				DisonnectDevice();
+				DisconnectDevice();
 			}
 		}
         private void toolStripMenuItem_ReadSymbols_Click(object sender, EventArgs e)
@@ -206,7 +206,7 @@ namespace ADSConfig
                 GetAdsSymbolTableAndDataTypes();
 
                 // Disconnect if connected
-                DisonnectDevice();
+                DisconnectDevice();
             }
         }
 
@@ -269,7 +269,7 @@ namespace ADSConfig
 			bool bSuccess = false;
 
 			// Disconnect if already connected
-			DisonnectDevice();
+			DisconnectDevice();
 
 			// Get IP address
 			try
@@ -370,7 +370,7 @@ namespace ADSConfig
 			return bSuccess;
 		}
 
-		public void DisonnectDevice()
+		public void DisconnectDevice()
 		{
 			try
 			{
@@ -692,7 +692,7 @@ namespace ADSConfig
 				}
 
 				// Close the connection to indicate error
-				DisonnectDevice();
+				DisconnectDevice();
 			}
 
 			return bSuccess;
@@ -807,7 +807,7 @@ namespace ADSConfig
 
 							// The connection is closed before the modal prompt, so it is not held
 							// open while the user decides.
-							DisonnectDevice();
+							DisconnectDevice();
 
 							// Save to file or just show statistics?
 							if (MessageBox.Show("Do you wish to save the symbol table to a binary format file readable by the Citect driver?", "Symbol Table Upload", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)

@@ -87,7 +87,7 @@ namespace nsADSConfig
         private void ADSConfig_Test_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Disconnect TCP connection with TwinCAT router
-            DisonnectDevice();
+            DisconnectDevice();
 
             // Write settings to ini file
             Helper.IniFile.WriteIniFileInt("General", "AlwaysShowLast", (toolStripMenuItem_AlwaysShowLast.Checked) ? 1 : 0);
@@ -118,7 +118,7 @@ namespace nsADSConfig
             {
                 // Stop test
                 timer_TestComms.Enabled = false;
-                DisonnectDevice();
+                DisconnectDevice();
                 toolStripMenuItem_TestContinous.Checked = false;
                 return;
             }
@@ -143,7 +143,7 @@ namespace nsADSConfig
                 // The one-shot test disconnects afterwards, even though a failure already closed
                 // the socket.
                 TestComms_Once();
-                DisonnectDevice();
+                DisconnectDevice();
             }
         }
 
@@ -153,7 +153,7 @@ namespace nsADSConfig
             if (ConnectDevice())
             {
                 GetAdsSymbolTableAndDataTypes();
-                DisonnectDevice();
+                DisconnectDevice();
             }
         }
 
@@ -252,7 +252,7 @@ namespace nsADSConfig
             bool bSuccess = false;
 
             // Any earlier socket is dropped first so only one connection exists at a time.
-            DisonnectDevice();
+            DisconnectDevice();
 
             try
             {
@@ -364,7 +364,7 @@ namespace nsADSConfig
             return (bSuccess);
         }
 
-        public void DisonnectDevice()
+        public void DisconnectDevice()
         {
             // Disconnect TCP connection with device
 
@@ -703,7 +703,7 @@ namespace nsADSConfig
                     SysLog(LogIcon.Error, "We failed to get all data we expected (" + iTotalRxBytes + "/" + iTotalRxBytes3 + " of " + bRxArray.GetLength(0) + "/" + bRxData.GetLength(0) + " bytes)");
                 // Every failure closes the socket. Callers that disconnect afterwards then do
                 // nothing, and the continuous timer finds the socket null and stops.
-                DisonnectDevice();
+                DisconnectDevice();
             }
 
             return (bSuccess);
@@ -796,7 +796,7 @@ namespace nsADSConfig
                             // The connection is closed before the modal prompt so it is not held
                             // open while the user decides. The caller's later disconnect then does
                             // nothing.
-                            DisonnectDevice();
+                            DisconnectDevice();
 
                             // Save binary driver?
                             if (MessageBox.Show("Do you wish to save the symbol table to a binary format file readable by the Citect driver?", "Symbol Table Upload", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
