@@ -198,7 +198,7 @@ namespace nsADSConfig
             button_FindDevice.Enabled = textBox_DeviceAddress.Text.Length > 0;
 
             // calc test button
-            bool blah = true;
+            bool bLocalAMSAddressValid = true;
             string[] s = textBox_LocalAMSAddress.Text.Split('.');
             int num = 0;
             if (s.GetLength(0) == 6)
@@ -211,21 +211,21 @@ namespace nsADSConfig
                     if(int.TryParse(s2, out num))
                     {
                         if (num < 0 || num > 255)
-                            blah = false;
+                            bLocalAMSAddressValid = false;
                     }
                     else
                     {
-                        blah = false;
+                        bLocalAMSAddressValid = false;
                         break;
                     }
                 }
             }
             else
             {
-                blah = false;
+                bLocalAMSAddressValid = false;
             }
 
-            button_Test_TCP.Enabled = textBox_DeviceAddress.Text.Length > 0 && listView_Devices.SelectedItems.Count > 0 ? blah : false;
+            button_Test_TCP.Enabled = textBox_DeviceAddress.Text.Length > 0 && listView_Devices.SelectedItems.Count > 0 ? bLocalAMSAddressValid : false;
             button_Test_DLL.Enabled = textBox_DeviceAddress.Text.Length > 0 && listView_Devices.SelectedItems.Count > 0;
 
             groupBox_AddRoute.Text = "&Add route in remote device " + textBox_DeviceAddress.Text;
@@ -284,11 +284,11 @@ namespace nsADSConfig
         /// </summary>
         private void Broadcast_Search(string sLocalAMSAddress, IPAddress ipSearchAddress)
         {
-            string RouterIP = "";
+            string LocalAMSAddressHex = "";
             int counter;
             int searchtimeout = IniFile.GetIniFileInt("General", "SearchTimeout", 500);
             byte[] receiveBuffer = new byte[2048];
-            byte[] SendRouteRequestBytes;
+            byte[] SendSearchRequestBytes;
 
             // create and bind socket
             Socket receiveSocket = new Socket(AddressFamily.InterNetwork,
@@ -296,8 +296,7 @@ namespace nsADSConfig
                                                 ProtocolType.Udp);
             IPEndPoint serverEndPoint = new IPEndPoint(ipSearchAddress, 48899);
             IPEndPoint receiverEndPoint = new IPEndPoint(IPAddress.Any, 0);
-            IPEndPoint SenderEndPoint_ = new IPEndPoint(IPAddress.Any, 0);
-            EndPoint senderEndPoint = SenderEndPoint_;
+            EndPoint senderEndPoint = new IPEndPoint(IPAddress.Any, 0);
             // bind always available
             receiveSocket.Bind(receiverEndPoint);
             receiveSocket.EnableBroadcast = true;
@@ -306,21 +305,21 @@ namespace nsADSConfig
             int inttemp;
 
             // generate sLocal AMS id in searchbuffer
-            RouterIP = "";
+            LocalAMSAddressHex = "";
             // Each part of the AMS id becomes two hex digits, e.g. "192.168.0.10.1.1" gives
             // "c0a8000a0101". A non-numeric part becomes "00". A value above 255 gives three
             // digits and shifts the packet.
             foreach (string s in (sLocalAMSAddress).Split('.'))
             {
                 Int32.TryParse(s, out inttemp);
-                RouterIP += string.Format("{0:x2}", inttemp);
+                LocalAMSAddressHex += string.Format("{0:x2}", inttemp);
             }
 
             // send packet
-            SendRouteRequestBytes = HexEncoding.GetBytes("036614710000000001000000" + RouterIP + "102700000000");
+            SendSearchRequestBytes = HexEncoding.GetBytes("036614710000000001000000" + LocalAMSAddressHex + "102700000000");
             try
             {
-                receiveSocket.SendTo(SendRouteRequestBytes, serverEndPoint);
+                receiveSocket.SendTo(SendSearchRequestBytes, serverEndPoint);
 
                 counter = 0;
                 while (counter < searchtimeout)
@@ -368,10 +367,10 @@ namespace nsADSConfig
                                     AdsHost = AdsHost.Substring(0, AdsHost.IndexOf((char)0));
 
                                 // get version
-                                string Source_AMSAddress;
+                                string Source_Version;
                                 // The last four bytes are major, minor and a little-endian 16-bit
                                 // build. For example, 02 0b 28 0f gives "2.11.3880".
-                                Source_AMSAddress = Convert.ToString(receiveBuffer[count - 4]) + "." +
+                                Source_Version = Convert.ToString(receiveBuffer[count - 4]) + "." +
                                                     Convert.ToString(receiveBuffer[count - 3]) + "." +
                                                     Convert.ToString(BitConverter.ToUInt16(receiveBuffer, (count - 2)));
 
@@ -385,7 +384,7 @@ namespace nsADSConfig
                                 ListViewItem item1 = listView_Devices.Items.Add(AdsHost);
                                 item1.SubItems.Add(Source_IP);
                                 item1.SubItems.Add(RouterAdd);
-                                item1.SubItems.Add(Source_AMSAddress);
+                                item1.SubItems.Add(Source_Version);
 
                                 // For a single-host search, which is any address without "255",
                                 // the first reply cuts the remaining wait to 100 ms. Broadcasts
@@ -427,7 +426,7 @@ namespace nsADSConfig
         {
 
             bool bRetVal = false;
-            string RouterIP = "";
+            string LocalAMSAddressHex = "";
             int counter;
             int addroutetimeout = IniFile.GetIniFileInt("General", "AddRouteTimeout", 500);
             int offset;
@@ -443,16 +442,16 @@ namespace nsADSConfig
             int inttemp;
 
             // generate sLocal AMS id in searchbuffer
-            RouterIP = "";
+            LocalAMSAddressHex = "";
             foreach (string s in (sLocalAMSAddress).Split('.'))
             {
                 Int32.TryParse(s, out inttemp);
-                RouterIP += string.Format("{0:x2}", inttemp);
+                LocalAMSAddressHex += string.Format("{0:x2}", inttemp);
             }
 
             // Twelve hex digits means six parts, each 0..255. Fewer parts, or any part above 255,
             // changes the length and the request is refused.
-            if (RouterIP.Length != 12)
+            if (LocalAMSAddressHex.Length != 12)
             {
                 MessageBox.Show("LocalAMSAddress is invalid!", "Add ADS route", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
@@ -483,46 +482,45 @@ namespace nsADSConfig
                                                 ProtocolType.Udp);
             IPEndPoint IPandPort = new IPEndPoint(ipAddress, 48899);
             IPEndPoint ReceiverEndPoint = new IPEndPoint(IPAddress.Any, 0);
-            IPEndPoint SenderEndPoint_ = new IPEndPoint(IPAddress.Any, 0);
-            EndPoint ReceiverEndPoint_ = SenderEndPoint_;
+            EndPoint senderEndPoint = new IPEndPoint(IPAddress.Any, 0);
             // bind always available
             transmitAndReceiveSocket.Bind(ReceiverEndPoint);
 
             // create transmit buffer
-            HexEncoding.GetBytes("036614710000000006000000" + RouterIP + "1027").CopyTo(transmitBuffer, 0);
+            HexEncoding.GetBytes("036614710000000006000000" + LocalAMSAddressHex + "1027").CopyTo(transmitBuffer, 0);
 
             // create searchbuffer
             offset = 20;
             // Route flags are 6 for temporary and 5 for static.
             transmitBuffer[offset++] = bTemporaryRoute ? (byte)6 : (byte)5; // route flags
-            transmitBuffer[offset++] = (byte)0;
-            transmitBuffer[offset++] = (byte)0;
-            transmitBuffer[offset++] = (byte)0;
+            transmitBuffer[offset++] = 0;
+            transmitBuffer[offset++] = 0;
+            transmitBuffer[offset++] = 0;
 
-            transmitBuffer[offset++] = (byte)0x0c; // opcode
-            transmitBuffer[offset++] = (byte)0x00; // opcode
+            transmitBuffer[offset++] = 0x0c; // opcode
+            transmitBuffer[offset++] = 0x00; // opcode
             // Each field below is a 2-byte tag followed by a length-prefixed value.
             InsertStringInAMSPacket(ref transmitBuffer, ref offset, sRouteName);
 
-            transmitBuffer[offset++] = (byte)0x07; // opcode
-            transmitBuffer[offset++] = (byte)0x00; // opcode
-            transmitBuffer[offset++] = (byte)0x06; // length
-            transmitBuffer[offset++] = (byte)0x00; // length
+            transmitBuffer[offset++] = 0x07; // opcode
+            transmitBuffer[offset++] = 0x00; // opcode
+            transmitBuffer[offset++] = 0x06; // length
+            transmitBuffer[offset++] = 0x00; // length
             // The AMS id field has a fixed length of 6 and no terminator, unlike the string
             // fields.
-            HexEncoding.GetBytes(RouterIP).CopyTo(transmitBuffer, offset);
+            HexEncoding.GetBytes(LocalAMSAddressHex).CopyTo(transmitBuffer, offset);
             offset += 6;
 
-            transmitBuffer[offset++] = (byte)0x0d; // opcode
-            transmitBuffer[offset++] = (byte)0x00; // opcode
+            transmitBuffer[offset++] = 0x0d; // opcode
+            transmitBuffer[offset++] = 0x00; // opcode
             InsertStringInAMSPacket(ref transmitBuffer, ref offset, sUserName);
 
-            transmitBuffer[offset++] = (byte)0x02; // opcode
-            transmitBuffer[offset++] = (byte)0x00; // opcode
+            transmitBuffer[offset++] = 0x02; // opcode
+            transmitBuffer[offset++] = 0x00; // opcode
             InsertStringInAMSPacket(ref transmitBuffer, ref offset, sPassword);
 
-            transmitBuffer[offset++] = (byte)0x05; // opcode
-            transmitBuffer[offset++] = (byte)0x00; // opcode
+            transmitBuffer[offset++] = 0x05; // opcode
+            transmitBuffer[offset++] = 0x00; // opcode
             InsertStringInAMSPacket(ref transmitBuffer, ref offset, sHostNameOrIPAddress);
 
             // send packet
@@ -544,7 +542,7 @@ namespace nsADSConfig
 
                     while (transmitAndReceiveSocket.Poll(0, SelectMode.SelectRead) == true)
                     {
-                        int count = transmitAndReceiveSocket.ReceiveFrom(receiveBuffer, ref ReceiverEndPoint_);
+                        int count = transmitAndReceiveSocket.ReceiveFrom(receiveBuffer, ref senderEndPoint);
                         if (count <= 0) break;
 
                         // length of header?
@@ -608,11 +606,11 @@ namespace nsADSConfig
         private void InsertStringInAMSPacket(ref byte[] bBuffer, ref int bBufferLength, string sText)
         {
             int textlength = sText.Length;
-            Buffer.BlockCopy(BitConverter.GetBytes((ushort)textlength + 1), 0, bBuffer, bBufferLength, 2);
+            Buffer.BlockCopy(BitConverter.GetBytes((ushort)(textlength + 1)), 0, bBuffer, bBufferLength, 2);
             bBufferLength += 2;
             Buffer.BlockCopy(Encoding.ASCII.GetBytes(sText), 0, bBuffer, bBufferLength, textlength);
             bBufferLength += textlength;
-            bBuffer[bBufferLength++] = (byte)0;
+            bBuffer[bBufferLength++] = 0;
         }
 
         private void button_Test_Click(object sender, EventArgs e)
