@@ -432,29 +432,29 @@ namespace nsADSConfig
 
             // The read-state reply is 8 bytes. This buffer is replaced by a 24-byte one for the
             // device info read.
-            Byte[] bTrash = new Byte[8];
+            Byte[] bResponseData = new Byte[8];
             // Read state and read device info carry no request data.
             Byte[] bDummy = new Byte[0];
 
             SysLog(LogIcon.Info, "Reading device status and version from device " + sRemoteAMSAddress + " (AMS port " + usRemoteAMSPort.ToString() + ")");
 
             // Read PLC State
-            bSuccess = SendPacketAndGetResponse(CMD_ADS_READ_STATE, STATEFLAGS_ADSCOMMAND, bDummy, ref bTrash, ref iADSErrorCode, iCommTestTimeout);
+            bSuccess = SendPacketAndGetResponse(CMD_ADS_READ_STATE, STATEFLAGS_ADSCOMMAND, bDummy, ref bResponseData, ref iADSErrorCode, iCommTestTimeout);
             if (bSuccess)
             {
                 // The read-state reply starts with a 4-byte result code, so the ADS state is read
                 // from offset 4.
-                sADSStatus = ADSHelper.GetPLCStateAsString(BitConverter.ToUInt16(bTrash, 4));
+                sADSStatus = ADSHelper.GetPLCStateAsString(BitConverter.ToUInt16(bResponseData, 4));
 
                 // Read PLC version
-                bTrash = new Byte[24];
-                if (SendPacketAndGetResponse(CMD_ADS_READ_DEVICE_INFO, STATEFLAGS_ADSCOMMAND, bDummy, ref bTrash, ref iADSErrorCode, iCommTestTimeout))
+                bResponseData = new Byte[24];
+                if (SendPacketAndGetResponse(CMD_ADS_READ_DEVICE_INFO, STATEFLAGS_ADSCOMMAND, bDummy, ref bResponseData, ref iADSErrorCode, iCommTestTimeout))
                 {
                     // After the 4-byte result come the major and minor bytes and a 16-bit build.
                     // For example 3, 1 and 4024 give "3.1.4024".
-                    sVersion = Convert.ToString(bTrash[4]) + "." + Convert.ToString(bTrash[5]) + "." + BitConverter.ToUInt16(bTrash, 6);
+                    sVersion = Convert.ToString(bResponseData[4]) + "." + Convert.ToString(bResponseData[5]) + "." + BitConverter.ToUInt16(bResponseData, 6);
                     // The name field is 16 bytes padded with NULs, which are trimmed.
-                    sPLCName = Encoding.UTF8.GetString(bTrash, 8, 16).TrimEnd(new char[] { '\0' });
+                    sPLCName = Encoding.UTF8.GetString(bResponseData, 8, 16).TrimEnd(new char[] { '\0' });
                 }
             }
 
@@ -487,11 +487,11 @@ namespace nsADSConfig
             // Send ADS packet and get back response (over TCP/IP stream)
             bool bSuccess = false;
             
-            int iTotalRxBytes = 0;
+            int iTotalRxHeaderBytes = 0;
 
-            int iTotalRxBytes2 = 0;
+            int iTotalRxPacketBytes = 0;
 
-            int iTotalRxBytes3 = 0;
+            int iTotalRxDataBytes = 0;
 
             int iBytesToRead;
             int iBytesRead;
@@ -526,7 +526,7 @@ namespace nsADSConfig
             // request it is the AMS header size plus 12.
             TCPHeader.Length = (ulong)(cAMSHeader.SizeOf + bTxData.GetLength(0));
 
-            // Setup TCP/IP¤& ADS packet buffer
+            // Setup TCP/IP & ADS packet buffer
             Buffer.BlockCopy(TCPHeader.GetBytes(), 0, bTxArray, 0, cAMSTcpHeader.SizeOf);
             Buffer.BlockCopy(ADSHeader.GetBytes(), 0, bTxArray, cAMSTcpHeader.SizeOf, cAMSHeader.SizeOf);
             Buffer.BlockCopy(bTxData, 0, bTxArray, cAMSTcpHeader.SizeOf + cAMSHeader.SizeOf, bTxData.GetLength(0));
@@ -549,27 +549,27 @@ namespace nsADSConfig
                     while ((sTwinCAT.Poll(250, SelectMode.SelectRead)) && (iADSErrorCode == 0))
                     {
                         // Read AMS/TCP and ADS header of response
-                        iBytesToRead = bRxArray.GetLength(0) - iTotalRxBytes;
+                        iBytesToRead = bRxArray.GetLength(0) - iTotalRxHeaderBytes;
                         if (iBytesToRead <= 0)
                             break;
 
-                        iBytesRead = sTwinCAT.Receive(bRxArray, iTotalRxBytes, iBytesToRead, SocketFlags.None);
+                        iBytesRead = sTwinCAT.Receive(bRxArray, iTotalRxHeaderBytes, iBytesToRead, SocketFlags.None);
                         if (iBytesRead <= 0)
                             break;
 
-                        SysLog(LogIcon.Info, "We received some header data (" + iBytesRead + " bytes): " + ShowDataInHex(bRxArray, iTotalRxBytes, iBytesRead, 40));
+                        SysLog(LogIcon.Info, "We received some header data (" + iBytesRead + " bytes): " + ShowDataInHex(bRxArray, iTotalRxHeaderBytes, iBytesRead, 40));
                         // The deadline is pushed out by one more timeout on every chunk received.
                         // A slow but steady reply keeps the read alive, while silence ends it.
                         Timeout = Timeout.AddMilliseconds(iTimeout);
 
-                        iTotalRxBytes += iBytesRead;
-                        iTotalRxBytes2 += iBytesRead;
-                        if (iTotalRxBytes >= cAMSTcpHeader.SizeOf)
+                        iTotalRxHeaderBytes += iBytesRead;
+                        iTotalRxPacketBytes += iBytesRead;
+                        if (iTotalRxHeaderBytes >= cAMSTcpHeader.SizeOf)
                         {
                             if (TCPHeader_Rx == null)
                                 TCPHeader_Rx = new cAMSTcpHeader(bRxArray, 0);
                         }
-                        if (iTotalRxBytes >= (cAMSTcpHeader.SizeOf + cAMSHeader.SizeOf))
+                        if (iTotalRxHeaderBytes >= (cAMSTcpHeader.SizeOf + cAMSHeader.SizeOf))
                         {
                             if (ADSHeader_Rx == null)
                             {
@@ -596,26 +596,26 @@ namespace nsADSConfig
                     {
                         // Device sent empty response, we assume this is due to us sending an illegal message
                         if (bRxData.GetLength(0) > 0 && iADSErrorCode == 0)
-                            iADSErrorCode = 1792; // This response is due to exception in the Device - PROBABLY ILLEGAL ADS MESSAGE!
+                            iADSErrorCode = cTCADSDLL.ADSERR_DEVICE_ERROR; // This response is due to exception in the Device - PROBABLY ILLEGAL ADS MESSAGE!
                     }
                     else
                     {
                         // Read command response
-                        while ((Timeout > DateTime.Now) && (iADSErrorCode == 0) && (iTotalRxBytes3 < bRxData.GetLength(0)))
+                        while ((Timeout > DateTime.Now) && (iADSErrorCode == 0) && (iTotalRxDataBytes < bRxData.GetLength(0)))
                         {
                             // Wait until response is available
                             while ((sTwinCAT.Poll(250, SelectMode.SelectRead)) && (iADSErrorCode == 0))
                             {
                                 // This is supposed to be the command response
-                                iBytesToRead = bRxData.GetLength(0) - iTotalRxBytes3;
+                                iBytesToRead = bRxData.GetLength(0) - iTotalRxDataBytes;
                                 // The payload buffer is full, but the AMS/TCP length may announce
-                                // more bytes. iTotalRxBytes2 counts every byte after the send, so
-                                // these bytes are drained here and cannot be read as the start of
-                                // the next response.
+                                // more bytes. iTotalRxPacketBytes counts every byte after the send,
+                                // so these bytes are drained here and cannot be read as the start
+                                // of the next response.
                                 if (iBytesToRead <= 0)
                                 {
                                     // Check for additional unexpected response
-                                    while ((Timeout > DateTime.Now) && (iADSErrorCode == 0) && ((ulong)(iTotalRxBytes2 - cAMSTcpHeader.SizeOf) < TCPHeader_Rx.Length))
+                                    while ((Timeout > DateTime.Now) && (iADSErrorCode == 0) && ((ulong)(iTotalRxPacketBytes - cAMSTcpHeader.SizeOf) < TCPHeader_Rx.Length))
                                     {
                                         while (sTwinCAT.Poll(250, SelectMode.SelectRead))
                                         {
@@ -623,32 +623,32 @@ namespace nsADSConfig
                                             iBytesRead = sTwinCAT.Receive(bRxUnexpected);
                                             if (iBytesRead <= 0)
                                             {
-                                                iADSErrorCode = 1792; // We got a response, but we could'nt parse it, thus we treat it as response error regarding last command
+                                                iADSErrorCode = cTCADSDLL.ADSERR_DEVICE_ERROR; // We got a response, but we could'nt parse it, thus we treat it as response error regarding last command
                                                 break;
                                             }
-                                            iTotalRxBytes2 += iBytesRead;
+                                            iTotalRxPacketBytes += iBytesRead;
                                             SysLog(LogIcon.Info, "We received unexpected data (" + iBytesRead + " bytes): " + ShowDataInHex(bRxUnexpected, 0, iBytesRead, 40));
                                         }
                                     }
                                     break;
                                 }
 
-                                iBytesRead = sTwinCAT.Receive(bRxData, iTotalRxBytes3, iBytesToRead, SocketFlags.None);
+                                iBytesRead = sTwinCAT.Receive(bRxData, iTotalRxDataBytes, iBytesToRead, SocketFlags.None);
                                 if (iBytesRead <= 0)
                                     break;
 
-                                SysLog(LogIcon.Info, "We received some data (" + iBytesRead + " bytes): " + ShowDataInHex(bRxData, iTotalRxBytes3, iBytesRead, 40));
+                                SysLog(LogIcon.Info, "We received some data (" + iBytesRead + " bytes): " + ShowDataInHex(bRxData, iTotalRxDataBytes, iBytesRead, 40));
                                 // The deadline is extended here too, so large symbol uploads that
                                 // arrive in many chunks do not time out part way through.
                                 Timeout = Timeout.AddMilliseconds(iTimeout);
 
-                                iTotalRxBytes3 += iBytesRead;
-                                iTotalRxBytes2 += iBytesRead;
+                                iTotalRxDataBytes += iBytesRead;
+                                iTotalRxPacketBytes += iBytesRead;
 
                                 // Once at least 4 payload bytes have arrived, the start of the
                                 // payload is taken as the command result code. A nonzero value
                                 // ends the read.
-                                if (iTotalRxBytes3 >= 4)
+                                if (iTotalRxDataBytes >= 4)
                                 {
                                     // Check command response ADS error code
                                     UInt32 lErrorCode = BitConverter.ToUInt16(bRxData, 0);
@@ -689,18 +689,18 @@ namespace nsADSConfig
 
             // Success needs both headers and exactly the payload size the caller allocated. A
             // short reply fails even when there is no error code.
-            bSuccess = ((TCPHeader_Rx != null) && (ADSHeader_Rx != null) && (iTotalRxBytes3 == bRxData.GetLength(0)));
+            bSuccess = ((TCPHeader_Rx != null) && (ADSHeader_Rx != null) && (iTotalRxDataBytes == bRxData.GetLength(0)));
 
             if (bSuccess)
             {
-                SysLog(LogIcon.Info, "We got all data we expected (" + iTotalRxBytes + "/" + iTotalRxBytes3 + " of " + bRxArray.GetLength(0) + "/" + bRxData.GetLength(0) + " bytes)");
+                SysLog(LogIcon.Info, "We got all data we expected (" + iTotalRxHeaderBytes + "/" + iTotalRxDataBytes + " of " + bRxArray.GetLength(0) + "/" + bRxData.GetLength(0) + " bytes)");
             }
             else
             {
                 if (iADSErrorCode != 0)
                     SysLog(LogIcon.Error, "We got an AMS/ADS error code in the response: 0x" + iADSErrorCode.ToString("x4"));
                 else
-                    SysLog(LogIcon.Error, "We failed to get all data we expected (" + iTotalRxBytes + "/" + iTotalRxBytes3 + " of " + bRxArray.GetLength(0) + "/" + bRxData.GetLength(0) + " bytes)");
+                    SysLog(LogIcon.Error, "We failed to get all data we expected (" + iTotalRxHeaderBytes + "/" + iTotalRxDataBytes + " of " + bRxArray.GetLength(0) + "/" + bRxData.GetLength(0) + " bytes)");
                 // Every failure closes the socket. Callers that disconnect afterwards then do
                 // nothing, and the continuous timer finds the socket null and stops.
                 DisconnectDevice();
@@ -763,7 +763,6 @@ namespace nsADSConfig
                 Byte[] bRxDataUploadInfo2 = new Byte[cAdsReadResponse.SizeOf + cAdsSymbolUploadInfo2.SizeOf];
                 if (SendPacketAndGetResponse(CMD_ADS_READ, STATEFLAGS_ADSCOMMAND, AdsReadRequest.GetBytes(), ref bRxDataUploadInfo2, ref iADSErrorCode, iTimeout))
                 {
-                    cAdsReadResponse AdsReadResponse = new cAdsReadResponse(bRxDataUploadInfo2, 0);
                     cAdsSymbolUploadInfo2 AdsSymbolUploadInfo2 = new cAdsSymbolUploadInfo2(bRxDataUploadInfo2, cAdsReadResponse.SizeOf);
 
                     // Read symbol table
@@ -772,8 +771,8 @@ namespace nsADSConfig
                     // The sizes come from the device as unsigned values. Keeping them below
                     // int.MaxValue minus the response header makes the int casts and array sizes
                     // below fit.
-                    if (((ulong)AdsSymbolUploadInfo2.nSymSize > (ulong)(int.MaxValue - cAdsReadResponse.SizeOf)) ||
-                        ((ulong)AdsSymbolUploadInfo2.nDatatypeSize > (ulong)(int.MaxValue - cAdsReadResponse.SizeOf)))
+                    if ((AdsSymbolUploadInfo2.nSymSize > (ulong)(int.MaxValue - cAdsReadResponse.SizeOf)) ||
+                        (AdsSymbolUploadInfo2.nDatatypeSize > (ulong)(int.MaxValue - cAdsReadResponse.SizeOf)))
                     {
                         SysLog(LogIcon.Error, "Device reported an invalid symbol or datatype table size (" + AdsSymbolUploadInfo2.nSymSize + "/" + AdsSymbolUploadInfo2.nDatatypeSize + " bytes)");
                         return;
