@@ -119,7 +119,7 @@ namespace nsADSConfig
             // Save last user settings
             Helper.IniFile.WriteIniFileInt("General", "AlwaysShowLastDLL", (toolStripMenuItem_AlwaysShowLast.Checked ? 1 : 0));
             // Settings are saved on every close, including when the DLL failed to initialise.
-            Helper.IniFile.WriteIniFileInt("General", "RemoteAMSPortDLL", (int)usRemoteAMSPort);
+            Helper.IniFile.WriteIniFileInt("General", "RemoteAMSPortDLL", usRemoteAMSPort);
         }
 
         private void exitToolStripMenuItem_Click(object sender, EventArgs e)
@@ -314,7 +314,7 @@ namespace nsADSConfig
             SysLog(LogIcon.Info, "Reading device status and version from device " + sRemoteAMSAddress + " (AMS port " + usRemoteAMSPort + ")");
 
             // Run AdsSyncReadStateReq()        
-            bIsActive = TCADSDLL.AdsSyncReadStateReq(sRemoteAMSAddress, (UInt16)usRemoteAMSPort, ref usAdsState, ref usDeviceState, ref iErrorCode);         // Change the slave AMS part to suit
+            bIsActive = TCADSDLL.AdsSyncReadStateReq(sRemoteAMSAddress, usRemoteAMSPort, ref usAdsState, ref usDeviceState, ref iErrorCode);         // Change the slave AMS part to suit
 
             // Good response message back from slave?
             if (bIsActive)
@@ -325,7 +325,7 @@ namespace nsADSConfig
                 cadsversion = null;
 
                 // Attempt to get the device version
-                bIsActive = TCADSDLL.AdsSyncReadDeviceInfoReqEx(sRemoteAMSAddress, (UInt16)usRemoteAMSPort, ref sDeviceName, ref cadsversion, ref iErrorCode);         // Change the slave AMS part to suit
+                bIsActive = TCADSDLL.AdsSyncReadDeviceInfoReqEx(sRemoteAMSAddress, usRemoteAMSPort, ref sDeviceName, ref cadsversion, ref iErrorCode);         // Change the slave AMS part to suit
                 if (bIsActive)
                 {
                     // Version text is built as version.revision.build, for example 3.1.4024.
@@ -381,7 +381,7 @@ namespace nsADSConfig
             // The four reads are nested so each one runs only after the one before it succeeds.
             // Each else branch logs which step failed, a warning when the device returned an error
             // code, or an error when nothing came back.
-            if (TCADSDLL.AdsSyncReadReqEx2(sRemoteAMSAddress, usRemoteAMSPort, ADSIGRP_SYM_VERSION, (uint)0, sizeof(byte), ref bDataVersion, ref iErrorCode))        // Change the slave AMS part to suit
+            if (TCADSDLL.AdsSyncReadReqEx2(sRemoteAMSAddress, usRemoteAMSPort, ADSIGRP_SYM_VERSION, 0, sizeof(byte), ref bDataVersion, ref iErrorCode))        // Change the slave AMS part to suit
             {
                 // Get version number
                 int iDownloadedSymbolTableVersion = bDataVersion[0];
@@ -395,7 +395,7 @@ namespace nsADSConfig
                 // The buffer must be exactly cAdsSymbolUploadInfo2.SizeOf bytes, because the same
                 // bytes are parsed at offset 0 here and written unchanged to the save file.
                 byte[] cAdsSymUploadInfo2_array = new byte[cAdsSymbolUploadInfo2.SizeOf];
-                if (TCADSDLL.AdsSyncReadReqEx2(sRemoteAMSAddress, usRemoteAMSPort, ADSIGRP_SYM_UPLOADINFO2, (uint)0, (uint)cAdsSymbolUploadInfo2.SizeOf, ref cAdsSymUploadInfo2_array, ref iErrorCode))        // Change the slave AMS part to suit
+                if (TCADSDLL.AdsSyncReadReqEx2(sRemoteAMSAddress, usRemoteAMSPort, ADSIGRP_SYM_UPLOADINFO2, 0, (uint)cAdsSymbolUploadInfo2.SizeOf, ref cAdsSymUploadInfo2_array, ref iErrorCode))        // Change the slave AMS part to suit
                 {
                     // Convert to more usable type
                     cAdsSymUploadInfo2 = new cAdsSymbolUploadInfo2(cAdsSymUploadInfo2_array, 0);
@@ -405,7 +405,7 @@ namespace nsADSConfig
                     // Get symbol table
                     //
                     byte[] byteADSSymbolTable_array = new byte[(int)cAdsSymUploadInfo2.nSymSize];
-                    if (TCADSDLL.AdsSyncReadReqEx2(sRemoteAMSAddress, usRemoteAMSPort, ADSIGRP_SYM_UPLOAD, (uint)0, (uint)cAdsSymUploadInfo2.nSymSize, ref byteADSSymbolTable_array, ref iErrorCode))        // Change the slave AMS part to suit
+                    if (TCADSDLL.AdsSyncReadReqEx2(sRemoteAMSAddress, usRemoteAMSPort, ADSIGRP_SYM_UPLOAD, 0, (uint)cAdsSymUploadInfo2.nSymSize, ref byteADSSymbolTable_array, ref iErrorCode))        // Change the slave AMS part to suit
                     {
                         SysLog(LogIcon.Info, "Reading " + cAdsSymUploadInfo2.nDatatypes + " datatypes (" + cAdsSymUploadInfo2.nDatatypeSize + " bytes)");
 
@@ -413,7 +413,7 @@ namespace nsADSConfig
                         // Get data type table
                         //
                         byte[] byteADSDataTypeTable_array = new byte[(int)cAdsSymUploadInfo2.nDatatypeSize];
-                        if (TCADSDLL.AdsSyncReadReqEx2(sRemoteAMSAddress, usRemoteAMSPort, ADSIGRP_SYM_DT_UPLOAD, (uint)0, (uint)cAdsSymUploadInfo2.nDatatypeSize, ref byteADSDataTypeTable_array, ref iErrorCode))        // Change the slave AMS part to suit
+                        if (TCADSDLL.AdsSyncReadReqEx2(sRemoteAMSAddress, usRemoteAMSPort, ADSIGRP_SYM_DT_UPLOAD, 0, (uint)cAdsSymUploadInfo2.nDatatypeSize, ref byteADSDataTypeTable_array, ref iErrorCode))        // Change the slave AMS part to suit
                         {
                             SysLog(LogIcon.Info, "We uploaded " + cAdsSymUploadInfo2.nSymbols + " symbols and " + cAdsSymUploadInfo2.nDatatypes + " datatypes");
 
@@ -446,7 +446,7 @@ namespace nsADSConfig
                                             bw.Write(uiFileFormat);
 
                                             // Save symbol table version
-                                            bw.Write(bDataVersion, 0, (int)1);
+                                            bw.Write(bDataVersion, 0, 1);
 
                                             // Save cAdsSymUploadInfo2
                                             bw.Write(cAdsSymUploadInfo2_array, 0, cAdsSymbolUploadInfo2.SizeOf);
