@@ -25,13 +25,13 @@ namespace nsADSConfig {
       // One checkable menu entry per column; its Name is the column Tag, so GetAllSelectedItems
       // can look it up by key. Every column must have a unique string Tag or that lookup fails.
       foreach (ColumnHeader column in this.listView_Symbols.Columns) {
-        ToolStripMenuItem menubar = new ToolStripMenuItem(column.Text);
-        menubar.CheckOnClick = true;
-        menubar.Tag = column.Tag;
-        menubar.Name = (string)column.Tag;
-        menubar.Checked = (Helper.IniFile.GetIniFileInt("SymbolForm", (string)column.Tag, 1) != 0);
+        ToolStripMenuItem menuItem = new ToolStripMenuItem(column.Text);
+        menuItem.CheckOnClick = true;
+        menuItem.Tag = column.Tag;
+        menuItem.Name = (string)column.Tag;
+        menuItem.Checked = (Helper.IniFile.GetIniFileInt("SymbolForm", (string)column.Tag, 1) != 0);
 
-        this.toolStripMenuItem_SelectColumns.DropDownItems.Add(menubar);
+        this.toolStripMenuItem_SelectColumns.DropDownItems.Add(menuItem);
       }
     }
 
@@ -40,8 +40,8 @@ namespace nsADSConfig {
       Helper.IniFile.WriteIniFileInt("SymbolForm", "IgnoreIncompatibleDataTypes", (this.toolStripMenuItem_IgnoreIncompatibleDataTypes.Checked ? 1 : 0));
 
       // The column Tag is the ini key, so renaming a Tag drops the saved choice for that column.
-      foreach (ToolStripMenuItem menubar in this.toolStripMenuItem_SelectColumns.DropDownItems) {
-        Helper.IniFile.WriteIniFileInt("SymbolForm", (string)menubar.Tag, (menubar.Checked ? 1 : 0));
+      foreach (ToolStripMenuItem menuItem in this.toolStripMenuItem_SelectColumns.DropDownItems) {
+        Helper.IniFile.WriteIniFileInt("SymbolForm", (string)menuItem.Tag, (menuItem.Checked ? 1 : 0));
       }
     }
 

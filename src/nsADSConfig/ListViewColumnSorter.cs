@@ -48,25 +48,25 @@ namespace nsADSConfig
         {
             // Requires every item to have a subitem at ColumnToSort; a shorter item throws
             // ArgumentOutOfRangeException.
-            int kOrdResult = 0;
+            int compareResult = 0;
             
             // Cast the objects to be compared to ListViewItem objects
             ListViewItem listviewX = (ListViewItem)x;
             ListViewItem listviewY = (ListViewItem)y;
 
             // Compare the two items
-            kOrdResult = ObjectCompare.Compare(listviewX.SubItems[ColumnToSort].Text, listviewY.SubItems[ColumnToSort].Text);
+            compareResult = ObjectCompare.Compare(listviewX.SubItems[ColumnToSort].Text, listviewY.SubItems[ColumnToSort].Text);
             
             // Calculate correct return value based on object comparison
             if (OrderOfSort == SortOrder.Ascending)
             {
                 // Ascending sort is selected, return typical result of compare operation
-                return kOrdResult;
+                return compareResult;
             }
             else if (OrderOfSort == SortOrder.Descending)
             {
                 // Descending sort is selected, return negative result of compare operation
-                return (-kOrdResult);
+                return (-compareResult);
             }
             else
             {
