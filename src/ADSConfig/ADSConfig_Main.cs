@@ -130,7 +130,6 @@ namespace ADSConfig
             // broadcast search on the specific IP address 
             String sLocalIPAddress;
             System.Net.IPAddress ipResolvedAddress;
-            System.Net.IPAddress ipSearchAddress;
             
             // get my IP address
             List<System.Net.IPAddress> aMyIPAddresses = Helper.IPStuff.GetMyIPAddresses();
@@ -162,8 +161,7 @@ namespace ADSConfig
             // The probe always carries the AMS address of the first local IP, whichever interface
             // reaches the device.
             sLocalIPAddress = aMyIPAddresses[0].ToString() + ".1.1";
-            ipSearchAddress = ipResolvedAddress;
-            Broadcast_Search(sLocalIPAddress, ipSearchAddress);
+            Broadcast_Search(sLocalIPAddress, ipResolvedAddress);
             this.listView_Devices.Sort();
             this.Enabled = true;
         }
@@ -244,8 +242,7 @@ namespace ADSConfig
             System.Net.IPEndPoint RemoteIPEndPoint = new System.Net.IPEndPoint(ipSearchAddress, 48899);
             System.Net.IPEndPoint SendingEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
             // bind it to our port
-            System.Net.IPEndPoint TargetIPEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
-            System.Net.EndPoint TargetEndPoint = TargetIPEndPoint;
+            System.Net.EndPoint TargetEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
 
             // Binding to port 0 lets the system pick a free local port. Replies return to that
             // port, not to 48899.
@@ -322,7 +319,7 @@ namespace ADSConfig
                                 }
                                 // The version is built from the last four bytes: two single bytes,
                                 // then a 16-bit build. Bytes 3, 1 and 0x0FA0 give "3.1.4000".
-                                String sTwinCAT = Convert.ToString(aReceiveBuffer[dLength - 4]) + "." + Convert.ToString(aReceiveBuffer[dLength - 3]) + "." + BitConverter.ToUInt16(aReceiveBuffer, dLength - 2).ToString();
+                                String sVersion = Convert.ToString(aReceiveBuffer[dLength - 4]) + "." + Convert.ToString(aReceiveBuffer[dLength - 3]) + "." + BitConverter.ToUInt16(aReceiveBuffer, dLength - 2).ToString();
                                 String sTargetAddress = TargetEndPoint.ToString();
                                 // The endpoint text is "address:port", so the port is cut off to
                                 // leave only the address for the list.
@@ -335,7 +332,7 @@ namespace ADSConfig
                                 ListViewItem lvi = this.listView_Devices.Items.Add(sName);
                                 lvi.SubItems.Add(sTargetAddress);
                                 lvi.SubItems.Add(sAMS_Net_ID);
-                                lvi.SubItems.Add(sTwinCAT);
+                                lvi.SubItems.Add(sVersion);
 
                                 // if the probed address is NOT a broadcast, make iTimeout point to the second to last tick which would allow the next response to be received
                                 if ((!ipSearchAddress.ToString().Contains("255")) && (iTimeout < (iTimeoutMax - 100)))
@@ -416,8 +413,7 @@ namespace ADSConfig
             System.Net.IPEndPoint RemoteIPEndPoint = new System.Net.IPEndPoint(ipAddress, 48899);
             System.Net.IPEndPoint SendingEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
             // bind it to our port
-            System.Net.IPEndPoint TargetIPEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
-            System.Net.EndPoint TargetEndPoint = TargetIPEndPoint;
+            System.Net.EndPoint TargetEndPoint = new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
 
             socketUDP_SendReceive.Bind(SendingEndPoint);
 

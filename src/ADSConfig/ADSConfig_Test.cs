@@ -598,7 +598,7 @@ namespace ADSConfig
 						if (bRxData.GetLength(0) > 0)
 						{
 							// But data requested, 0x0700 = 1792 decimal
-							iADSErrorCode = 0x0700;
+							iADSErrorCode = cTCADSDLL.ADSERR_DEVICE_ERROR;
 						}
 					}
 					else
@@ -761,11 +761,11 @@ namespace ADSConfig
 			cAdsReadRequest adsReadRequest = new cAdsReadRequest(ADSIGRP_SYM_VERSION, 0, 1);
 
 			// Result buffer
-			byte[] bResultBuffer = new byte[cAdsReadResponse.SizeOf + (1)];
+			byte[] bVersionBuffer = new byte[cAdsReadResponse.SizeOf + (1)];
 
-			if (SendPacketAndGetResponse(CMD_ADS_READ, STATEFLAGS_ADSCOMMAND, adsReadRequest.GetBytes(), ref bResultBuffer, ref iAdsErrorCode, iTimeout))
+			if (SendPacketAndGetResponse(CMD_ADS_READ, STATEFLAGS_ADSCOMMAND, adsReadRequest.GetBytes(), ref bVersionBuffer, ref iAdsErrorCode, iTimeout))
 			{
-				int iSymbolVersion = bResultBuffer[cAdsReadResponse.SizeOf];
+				int iSymbolVersion = bVersionBuffer[cAdsReadResponse.SizeOf];
 
 				SysLog(LogIcon.Info, "Downloaded Symbol Table version is " + iSymbolVersion);
 
@@ -778,7 +778,6 @@ namespace ADSConfig
 				if (SendPacketAndGetResponse(CMD_ADS_READ, STATEFLAGS_ADSCOMMAND, adsReadRequest.GetBytes(), ref bUploadInfoBuffer, ref iAdsErrorCode, iTimeout))
 				{
 					// Split it up again
-					cAdsReadResponse adsReadResp = new cAdsReadResponse(bUploadInfoBuffer, 0);
 					// The upload info comes right after the read response header. Its sizes decide
 					// how big the next two reads are.
 					cAdsSymbolUploadInfo2 adsUploadInfo2 = new cAdsSymbolUploadInfo2(bUploadInfoBuffer, cAdsReadResponse.SizeOf);
@@ -798,10 +797,10 @@ namespace ADSConfig
 						adsReadRequest = new cAdsReadRequest(ADSIGRP_SYM_DT_UPLOAD, 0, adsUploadInfo2.nDatatypeSize);
 
 						// Result buffer
-						byte[] bResultBuffer2 = AllocateResponseBuffer((uint)adsUploadInfo2.nDatatypeSize);
+						byte[] bDataTypeBuffer = AllocateResponseBuffer((uint)adsUploadInfo2.nDatatypeSize);
 
 						// Upload data types
-						if ((bResultBuffer2 != null) && SendPacketAndGetResponse(CMD_ADS_READ, STATEFLAGS_ADSCOMMAND, adsReadRequest.GetBytes(), ref bResultBuffer2, ref iAdsErrorCode, iTimeout))
+						if ((bDataTypeBuffer != null) && SendPacketAndGetResponse(CMD_ADS_READ, STATEFLAGS_ADSCOMMAND, adsReadRequest.GetBytes(), ref bDataTypeBuffer, ref iAdsErrorCode, iTimeout))
 						{
 							SysLog(LogIcon.Info, "We uploaded " + adsUploadInfo2.nSymbols + " symbols and " + adsUploadInfo2.nDatatypes + " datatypes");
 
@@ -836,7 +835,7 @@ namespace ADSConfig
 											OutFile.Write(uiFileFormatVersion);
 
 											// Write the version of the Uplod
-											OutFile.Write(bResultBuffer, cAdsReadResponse.SizeOf, 1);
+											OutFile.Write(bVersionBuffer, cAdsReadResponse.SizeOf, 1);
 
 											// Write the cAdsSymbolUploadInfo2 structure
 											OutFile.Write(bUploadInfoBuffer, cAdsReadResponse.SizeOf, cAdsSymbolUploadInfo2.SizeOf);
@@ -845,7 +844,7 @@ namespace ADSConfig
 											OutFile.Write(bSymbolBuffer, cAdsReadResponse.SizeOf, (int)adsUploadInfo2.nSymSize);
 
 											// Write the data type table data and close the file
-											OutFile.Write(bResultBuffer2, cAdsReadResponse.SizeOf, (int)adsUploadInfo2.nDatatypeSize);
+											OutFile.Write(bDataTypeBuffer, cAdsReadResponse.SizeOf, (int)adsUploadInfo2.nDatatypeSize);
 
 										}
 
